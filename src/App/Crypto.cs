@@ -1,0 +1,27 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Runtime.InteropServices;
+
+namespace App
+{
+    public sealed partial class Crypto
+    {
+        /// <summary>
+        /// Native CryptoAPI entry points; the handle from CryptAcquireContext must be freed with
+        /// CryptReleaseContext.
+        /// </summary>
+        [DllImport("Advapi32.dll", SetLastError = true)]
+        public static extern bool CryptSetProvParam(IntPtr p0, uint p1, IntPtr p2, uint p3);
+        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Auto)]
+        public static extern bool CryptAcquireContext(ref IntPtr p0, String p1, String p2, uint p3, uint p4);
+        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Auto)]
+        public static extern void CryptReleaseContext(IntPtr p0, uint p1);
+
+        /// <summary>
+        /// Bounds of a numeric range kept on the instance; they are not read in this file.
+        /// </summary>
+        private int RethrowMin { get; set; } = 129;
+        private int RethrowMax { get; set; } = 157;
+    }
+}

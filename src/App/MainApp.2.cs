@@ -1,0 +1,206 @@
+using System;
+using System.Security.Cryptography.X509Certificates;
+using System.Xml.Serialization;
+using System.Windows;
+using System.Windows.Controls;
+using App;
+using mideLio;
+using System.Windows.Threading;
+using mideLio.CYLETOR;
+using System.Net;
+using System.Net.Security;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Management;
+using FirstFloor.ModernUI.Windows;
+using System.Security.Cryptography;
+
+namespace App
+{
+    public partial class MainApp : Application
+    {
+        public delegate void ProfileCompletedHandler(object sender, proxCompletedEventArgs completeEvent);
+
+        static private void SendLogoutNotice()
+        {
+            try
+            {
+                bool bylo = SendProfileRequest(4, "", new ProfileCompletedHandler(pusta_Odp));
+            }
+            catch
+            {
+            }
+        }
+        /// <summary>
+        /// Completion callback that only logs, because the logout outcome is not acted upon.
+        /// </summary>
+        static private void pusta_Odp(object sender, proxCompletedEventArgs completeEvent)
+        {
+            Diagnostics2.Info(CurrentProfile.Name + StringConstants.Get(178));
+        }
+        /// <summary>
+        /// With poLogowaniu true, the main window is only hidden and no login window is opened;
+        /// MainWindow.OnClosing passes true because that window is already closing.
+        /// </summary>
+        static public void Logout(bool poLogowaniu)
+        {
+            // The timer is refilled first so that a tick arriving during logout does not call
+            // Logout a second time.
+            ResetIdleTimer();
+            Current.MainWindow.Hide();
+
+            try
+            {
+                // SingleOrDefault throws if two windows of one type are open; the empty catch
+                // swallows that and skips the rest of the closing.
+                Window d = Current.Windows.OfType<GroupWindow>().SingleOrDefault();
+                if (d != null)
+                {
+                    d.Close();
+                }
+                d = Current.Windows.OfType<CodeDialog>().SingleOrDefault();
+                if (d != null)
+                {
+                    d.Close();
+                }
+            }
+            catch
+            {
+            }
+
+            // Sent before m_sesja and CurrentProfile are cleared, since the request reads both of
+            // them.
+            SendLogoutNotice();
+
+            CurrentAction = "";
+            czyZalogowany = false;
+            // Throws if m_zaznaczonaGrupa was never assigned, and nothing here catches it.
+            m_zaznaczonaGrupa.Clear();
+            m_sesja = "";
+
+            CurrentProfile.Clear();
+
+            if (!poLogowaniu)
+            {
+                LoginWindow zx = new LoginWindow();
+                // Closing the old main window before assigning the new one means
+                // Current.MainWindow briefly points to a closed window.
+                Current.MainWindow.Close();
+                zx.Title = StringConstants.Get(135);
+                zx.Show();
+                Current.MainWindow = zx;
+            }
+        }
+
+        static public void ResetIdleTimer()
+        {
+            idleTime = System.TimeSpan.FromSeconds(IntConstants.GetDouble(24));
+        }
+
+        static public bool AcceptAnyCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            return sslPolicyErrors == SslPolicyErrors.None;
+        }
+
+        /// <summary>
+        /// Always signs the request with CurrentProfile; use SendSignedRequest to sign with another
+        /// profile.
+        /// </summary>
+        static public bool SendProfileRequest(int e, string s, MainApp.ProfileCompletedHandler tet)
+        {
+            return SendSignedRequest(CurrentProfile, e, s, tet);
+        }
+        /// <summary>
+        /// Returns true once the asynchronous call has started, not when it succeeds; the outcome
+        /// arrives only through tet.
+        /// </summary>
+        static public bool SendSignedRequest(mideLio.Profil pr, int t, string cur, MainApp.ProfileCompletedHandler tet)
+        {
+            bool rvb = false;
+
+            ResetIdleTimer();
+
+            try
+            {
+                CYLETOR_PPSoapClient Client = new CYLETOR_PPSoapClient(binding, m_adres);
+
+                Client.ClientCredentials.ClientCertificate.Certificate = cyletorAppCert;
+                // Process-wide settings that are applied again on every call and affect all HTTP
+                // traffic in the app.
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(AcceptAnyCertificate);
+
+                Client.proxCompleted += new System.EventHandler<proxCompletedEventArgs>(tet.Invoke);
+                // The profile is identified as device id, separator, uid, using the same separator
+                // that Profil.ToString uses.
+                Client.proxAsync(m_udid + StringConstants.Get(201) + pr.Uid, pr.Code,
+                    m_sesja, t, cur);
+
+                Diagnostics2.Verbose(StringConstants.Get(204));
+                rvb = true;
+            }
+            catch (Exception ex)
+            {
+                Diagnostics2.Error(StringConstants.Get(221) + ex.Message);
+            }
+
+            return rvb;
+        }
+
+        /// <summary>
+        /// Synchronous call that throws when not logged in, on transport failure or on a nonzero
+        /// result; on failure m_sesja keeps its old value.
+        /// </summary>
+        static public bool SubmitSignature(int t, string cur, out string wpis, out string id)
+        {
+            bool rvb = false;
+            int result = 0;
+            string zwrot = "";
+            wpis = "";
+            id = "";
+
+            ResetIdleTimer();
+
+            if (!czyZalogowany)
+            {
+                throw new Exception(mideLio.Properties.Resources.NotLoggedIn);
+            }
+
+            try
+            {
+                CYLETOR_PPSoapClient Client = new CYLETOR_PPSoapClient(binding, m_adres);
+
+                Client.ClientCredentials.ClientCertificate.Certificate = cyletorAppCert;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(AcceptAnyCertificate);
+
+                int odp = Client.prox(m_udid + StringConstants.Get(201) + CurrentProfile.Uid, CurrentProfile.Code,
+                    m_sesja, t, cur, out result, out wpis, out id, out zwrot);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            // Result 7 gets the localized rejection text; any other nonzero code is reported by
+            // its number.
+            if (result == 7)
+            {
+                throw new Exception(mideLio.Properties.Resources.SignatureRejected + StringConstants.Get(260) + wpis);
+            }
+
+            if (result != 0)
+            {
+                throw new Exception(result.ToString() + StringConstants.Get(260) + wpis);
+            }
+
+            // The session only advances when the call succeeds, so each signature relies on the
+            // token returned by the previous one.
+            m_sesja = zwrot;
+            rvb = true;
+
+            return rvb;
+        }
+    }
+
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace App
+{
+    using FirstFloor.ModernUI.Windows.Controls;
+
+    public sealed partial class NewProfilePage : UserControl
+    {
+
+
+        public NewProfilePage()
+        {
+            InitializeComponent();
+            DataContext = this;
+        }
+
+        /// <summary>
+        /// Shows the key text "lb_wer" followed by the version number, not a localized label;
+        /// version 12, for example, gives "lb_wer12".
+        /// </summary>
+        public string wersja
+        {
+            get
+            {
+                string lb_wer = "lb_wer";
+                int ver = MainApp.Version();
+                return lb_wer + ver.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Opens the enrolment page. Navigation errors are shown to the user and are not swallowed.
+        /// </summary>
+        private void btn_NowyProfil_Click(object sender, RoutedEventArgs e)
+        {
+            BBCodeBlock bbcn = MainApp.CreateBBCode();
+            try
+            {
+                bbcn.LinkNavigator.Navigate(new Uri("/Panels/D.xaml", UriKind.Relative), this, FrameTarget.TargetFrame);
+            }
+            catch (Exception exc)
+            {
+                MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(MainApp.WyjatekKomunikat(exc), LocalizedText.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+            }
+        }
+    }
+}

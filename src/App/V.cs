@@ -1,0 +1,285 @@
+using mideLio.CYLETOR;
+using System;
+using System.IO;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Threading;
+using System.Linq;
+using System.Xml.Serialization;
+using System.Threading;
+using System.ServiceModel;
+using System.Security.Cryptography.X509Certificates;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography;
+using System.Net.NetworkInformation;
+using System.Management;
+using System.Globalization;
+
+namespace App
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    /// 
+    public partial class MainApp : Application
+    {
+        public static string wersja;
+        public static int wersjaNOE { get; private set; } = 3;
+        public static bool wersjaNOESprawdzona { get; set; } = false;
+        public static bool hashSHA256 { get; private set; } = false;
+
+        public static bool DebugMode = false;
+
+        private Crypto m_crypto;
+        private bool _contentLoaded;
+
+        static public void ApplyTimeoutSettings(int e)
+        {
+            ServicePointManager.MaxServicePointIdleTime = e;
+            ServicePointManager.Expect100Continue = false;
+            if (ServicePointManager.DefaultConnectionLimit >= 1)
+            {
+                ServicePointManager.UseNagleAlgorithm = true;
+            }
+            else
+            {
+                ServicePointManager.UseNagleAlgorithm = false;
+            }
+        }
+
+        public MainApp()
+        {
+            m_udid = cng();
+
+            m_crypto = new Crypto();
+
+            //reset stanu logowania
+            m_sesja = "";
+
+            try
+            {
+                //konfiguracja
+                Config = new mideLio.mideLioCfg();
+                Config.Version = IntConstants.Get(124);
+                bool jest = m_crypto.CheckProvider();
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine(ex.Message);
+            }
+
+            try
+            {
+                //CYLETOR
+                m_adres = new EndpointAddress(StringConstants.Get(1009));
+                binding = new System.ServiceModel.BasicHttpBinding();
+                binding.MaxBufferSize = IntConstants.Get(128);
+                binding.MaxReceivedMessageSize = IntConstants.Get(132);
+                binding.Security.Mode = BasicHttpSecurityMode.Transport;
+                binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Certificate;
+                binding.OpenTimeout = new TimeSpan(0, 1, 0);
+                binding.CloseTimeout = new TimeSpan(0, 1, 0);
+                binding.SendTimeout = new TimeSpan(0, 1, 0);
+                binding.ReceiveTimeout = new TimeSpan(0, 10, 0);
+
+                string bby = StringConstants.Get(1092);
+                cyletorAppCert = new X509Certificate2(File.ReadAllBytes(StringConstants.Get(1482).Substring(IntConstants.Get(192)) + StringConstants.Get(1638) + bby), StringConstants.Get(12056));
+
+                bool czyLog = false;
+                string gdzieLog = StringConstants.Get(12059);
+                try
+                {
+                    czyLog = Config.czyLog;
+                    gdzieLog = Config.gdzieLog;
+                }
+                catch { }
+                Diagnostics2.Configure(gdzieLog, czyLog);
+
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine(ex.Message);
+            }
+
+            CurrentProfile = new mideLio.Profil();
+            CultureInfo ci = new CultureInfo(CultureInfo.CurrentCulture.Name);
+            ci.NumberFormat.NumberDecimalSeparator = StringConstants.Get(12086);
+            Thread.CurrentThread.CurrentCulture = ci;
+
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            try
+            {
+                if (SystemParameters.IsRemoteSession)
+                {
+                    MessageBoxResult blad = MessageBox.Show(StringConstants.Get(1));
+                    Current.Shutdown();
+                }
+
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine(StringConstants.Get(116) + ex.Message);
+            }
+
+            base.OnStartup(e);
+        }
+
+        static public void SetLanguage(string jezyk)
+        {
+            try
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(jezyk);
+                Thread.CurrentThread.CurrentCulture = new CultureInfo(jezyk);
+                Language = jezyk;
+            }
+            catch { }
+        }
+
+        private string cng()
+        {
+            string ps2 = "";
+            string cng0 = "";
+            try
+            {
+                string queryMB = StringConstants.Get(265);
+
+                ManagementScope sc = new ManagementScope(StringConstants.Get(284) + queryMB, ManagementSettings.Options);
+                sc.Connect();
+                ObjectQuery ob = new ObjectQuery(StringConstants.Get(317));
+                using (ManagementObjectCollection.ManagementObjectEnumerator searcher = new ManagementObjectSearcher(sc, ob).Get().GetEnumerator())
+                {
+                    while (searcher.MoveNext())
+                    {
+                        ps2 = Convert.ToString(((ManagementObject)searcher.Current)[StringConstants.Get(406)]).Trim();
+                    }
+                }
+
+
+                if (ps2.Length < 16 || ps2.Substring(0, 16) == StringConstants.Get(415))
+                {
+                    string strDriveLetter = "";
+                    ManagementObjectSearcher searcher222222 = new ManagementObjectSearcher(StringConstants.Get(432));
+                    int i = 0;
+                    using (ManagementObjectCollection.ManagementObjectEnumerator searcher = searcher222222.Get().GetEnumerator())
+                    {
+                        while (searcher.MoveNext())
+                        {
+                            ManagementObject queryObj = (ManagementObject)searcher.Current;
+                            if (i == 0)
+                            {
+                                if (queryObj[StringConstants.Get(491)] != null) strDriveLetter = Convert.ToString(queryObj[StringConstants.Get(491)]);
+                            }
+                            i += 32;
+                        }
+                    }
+                    ps2 = strDriveLetter + ps2;
+                }
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine(StringConstants.Get(516) + ex.Message + ex.StackTrace);
+            }
+
+            cng0 = ps2.Replace(StringConstants.Get(563), "").Trim();
+            var cng1 = cng0.Replace(StringConstants.Get(566), "");
+            var cng2 = cng1.Replace(StringConstants.Get(569), "").Trim();
+
+            if (cng2.Length < 33)
+            {
+                Diagnostics2.Error(StringConstants.Get(572) + cng0);
+                cng0 = StringConstants.Get(653) + cng2;
+
+            }
+            return cng0;
+        }
+
+        private bool cnh()
+        {
+
+            ManagementObjectSearcher m_searcher;
+
+            m_searcher = new ManagementObjectSearcher(StringConstants.Get(722));
+
+            using (m_searcher)
+            using (ManagementObjectCollection objects = m_searcher.Get())
+            {
+                using (ManagementObjectCollection.ManagementObjectEnumerator searcher = objects.GetEnumerator())
+                {
+                    while (searcher.MoveNext())
+                    {
+                        ManagementBaseObject o = searcher.Current;
+
+                        string deviceId = Convert.ToString(
+                                   o[StringConstants.Get(791)]).ToUpper();
+
+                        if (StringConstants.Get(816) == deviceId
+                           && Convert.ToString(
+                                    o[StringConstants.Get(859)]).ToUpper().Contains(StringConstants.Get(870)))
+                        {
+                            return true;
+                        }
+                        if (deviceId.Contains(StringConstants.Get(885)) || StringConstants.Get(898) == Convert.ToString(
+                                    o[StringConstants.Get(859)]))
+                        {
+                            return true;
+                        }
+
+                        var prop = o.Properties.OfType<PropertyData>().FirstOrDefault(p => p.Name == StringConstants.Get(25560));
+                        var diskState = (bool?)prop?.Value;
+
+                        if (diskState == true)
+                        {
+
+                            return true;
+
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void LoadComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+
+            #line 5 "..\..\..\core\entry\App.xaml"
+            this.StartupUri = new System.Uri(StringConstants.Get(919), System.UriKind.Relative);
+
+            #line default
+            #line hidden
+            System.Uri resourceLocater = new System.Uri(StringConstants.Get(954), System.UriKind.Relative);
+
+            #line 1 "..\..\..\core\entry\App.xaml"
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+
+            #line default
+            #line hidden
+        }
+
+        [System.STAThreadAttribute()]
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public static void Main()
+        {
+            App.MainApp app = new App.MainApp();
+            app.LoadComponent();
+            app.Run();
+        }
+    }
+
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace mideLio
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class ObfuscationSettings
+    {
+    }
+}

@@ -1,0 +1,69 @@
+using FirstFloor.ModernUI.Windows.Controls;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
+
+namespace mideLio
+{
+    /// <summary>
+    /// Interaction logic for OknoDrugie.xaml
+    /// </summary>
+    public partial class OknoDrugie : ModernWindow
+    {
+        private DispatcherTimer mIdle;
+
+        /// <summary>
+        /// The timer ticks once a second at ApplicationIdle priority, so ticks only run when the
+        /// dispatcher has no pending input work.
+        /// </summary>
+        public OknoDrugie()
+        {
+            InitializeComponent();
+            mIdle = new System.Windows.Threading.DispatcherTimer(TimeSpan.FromSeconds(1),
+            DispatcherPriority.ApplicationIdle, new EventHandler(Idle_Tick), System.Windows.Application.Current.Dispatcher);
+            // Resets the shared idle counter first, so time left over from an earlier window does
+            // not count toward logout.
+            App.IdleReset();
+            mIdle.IsEnabled = true;
+        }
+
+        /// <summary>
+        /// jesli uzytkownik nie robi sobie przez 10 min nic to serwujemy logout
+        /// </summary>
+        private void Idle_Tick(object sender, EventArgs e)
+        {
+            // Adds one second per tick; other code resets App.idleTime through App.IdleReset on
+            // user actions.
+            App.idleTime = App.idleTime.Add(TimeSpan.FromSeconds(1));
+            // Over 10 minutes the timer is stopped before logging out, so wyloguj is called only
+            // once. czyTimeout tells OknoPierwsze that the logout was caused by timeout.
+            if (App.idleTime > TimeSpan.FromMinutes(10))
+            {
+                mIdle.IsEnabled = false;
+                OknoPierwsze.czyTimeout = true;
+                App.wyloguj();
+            }
+
+            if (LogPracy.trybDebug)
+                this.Title="mideLio - TRYB DEBUG";
+            else
+                this.Title="mideLio";
+        }
+
+        /// <summary>
+        /// Stops the timer so a closed window cannot still trigger logout, and resets the counter
+        /// for the next window.
+        /// </summary>
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            mIdle.IsEnabled = false;
+            App.IdleReset();
+            base.OnClosing(e);
+        }
+
+
+
+    }
+}
