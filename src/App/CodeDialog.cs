@@ -22,7 +22,7 @@ namespace App
             InitializeComponent();
             Code = k;
             // Set after InitializeComponent so the content page loads with Code already assigned.
-            Source = new Uri(StringConstants.Get(12411), UriKind.Relative);
+            ContentSource = new Uri(StringConstants.Get(12411), UriKind.Relative);
         }
     }
 }

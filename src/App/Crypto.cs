@@ -19,6 +19,18 @@ namespace App
         public static extern void CryptReleaseContext(IntPtr p0, uint p1);
 
         /// <summary>
+        /// True when a CryptoAPI RSA provider (PROV_RSA_FULL) opens with a verify-only context.
+        /// </summary>
+        public bool CheckProvider()
+        {
+            IntPtr hProv = IntPtr.Zero;
+            bool jest = CryptAcquireContext(ref hProv, null, null, 1, 0xF0000000);
+            if (hProv != IntPtr.Zero)
+                CryptReleaseContext(hProv, 0);
+            return jest;
+        }
+
+        /// <summary>
         /// Bounds of a numeric range kept on the instance; they are not read in this file.
         /// </summary>
         private int RethrowMin { get; set; } = 129;

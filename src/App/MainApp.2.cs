@@ -36,7 +36,7 @@ namespace App
         /// </summary>
         static private void pusta_Odp(object sender, proxCompletedEventArgs completeEvent)
         {
-            Diagnostics2.Info(CurrentProfile.Name + StringConstants.Get(178));
+            LogPracy.zapiszOk(CurrentProfile.Name + StringConstants.Get(178));
         }
         /// <summary>
         /// With poLogowaniu true, the main window is only hidden and no login window is opened;
@@ -75,14 +75,14 @@ namespace App
             CurrentAction = "";
             czyZalogowany = false;
             // Throws if m_zaznaczonaGrupa was never assigned, and nothing here catches it.
-            m_zaznaczonaGrupa.Clear();
+            m_zaznaczonaGrupa.czysc();
             m_sesja = "";
 
             CurrentProfile.Clear();
 
             if (!poLogowaniu)
             {
-                LoginWindow zx = new LoginWindow();
+                OknoPierwsze zx = new OknoPierwsze();
                 // Closing the old main window before assigning the new one means
                 // Current.MainWindow briefly points to a closed window.
                 Current.MainWindow.Close();
@@ -90,6 +90,29 @@ namespace App
                 zx.Show();
                 Current.MainWindow = zx;
             }
+        }
+
+        /// <summary>
+        /// The text to show for a failed call.
+        /// </summary>
+        static public string WyjatekKomunikat(Exception ex)
+        {
+            return ex.Message;
+        }
+
+        /// <summary>
+        /// The HTTP status code of a failed call (e.g. 403 or 500), read from the WebException
+        /// inside it; 0 when there is none.
+        /// </summary>
+        static public int WyjatekKod(Exception ex)
+        {
+            for (Exception e = ex; e != null; e = e.InnerException)
+            {
+                HttpWebResponse odp = (e as WebException)?.Response as HttpWebResponse;
+                if (odp != null)
+                    return (int)odp.StatusCode;
+            }
+            return 0;
         }
 
         static public void ResetIdleTimer()
@@ -136,12 +159,12 @@ namespace App
                 Client.proxAsync(m_udid + StringConstants.Get(201) + pr.Uid, pr.Code,
                     m_sesja, t, cur);
 
-                Diagnostics2.Verbose(StringConstants.Get(204));
+                LogPracy.zapiszDebug(StringConstants.Get(204));
                 rvb = true;
             }
             catch (Exception ex)
             {
-                Diagnostics2.Error(StringConstants.Get(221) + ex.Message);
+                LogPracy.zapiszError(StringConstants.Get(221) + ex.Message);
             }
 
             return rvb;

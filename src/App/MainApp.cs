@@ -51,8 +51,8 @@ namespace App
         static public bool czyAntywirus = false;
         static public bool czyTimeout = false;
 
-        static public Group m_zaznaczonaGrupa;
-        static public CounterpartyGroup m_zaznaczonaGrupaKontrah;
+        static public GrupaPrzelewow m_zaznaczonaGrupa;
+        static public GrupaKontrah m_zaznaczonaGrupaKontrah;
         static public string Language;
 
         public static string m_lastProfUid;
@@ -60,6 +60,6 @@ namespace App
 
 
         static public mideLio.Profil CurrentProfile;
-        static public Transfer m_przelew;
+        static public Przelew m_przelew;
     }
 }

@@ -25,7 +25,7 @@ namespace App
             get
             {
                 string lb_wer = "lb_wer";
-                int ver = MainApp.Version();
+                int ver = MainApp.Config.Version;
                 return lb_wer + ver.ToString();
             }
         }
@@ -35,14 +35,14 @@ namespace App
         /// </summary>
         private void btn_NowyProfil_Click(object sender, RoutedEventArgs e)
         {
-            BBCodeBlock bbcn = MainApp.CreateBBCode();
+            BBCodeBlock bbcn = new BBCodeBlock();
             try
             {
                 bbcn.LinkNavigator.Navigate(new Uri("/Panels/D.xaml", UriKind.Relative), this, FrameTarget.TargetFrame);
             }
             catch (Exception exc)
             {
-                MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(MainApp.WyjatekKomunikat(exc), LocalizedText.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(MainApp.WyjatekKomunikat(exc), mideLio.Languages.Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
             }
         }
     }

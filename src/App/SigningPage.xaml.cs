@@ -1,5 +1,6 @@
 using mideLio;
 using mideLio.CYLETOR;
+using mideLio.Languages;
 using System;
 using System.Diagnostics;
 using System.Net;
@@ -18,7 +19,7 @@ namespace App
         /// Created once per page instance and reused for the certificate lookup, the signing and
         /// the transaction-certificate check across both enrolment steps.
         /// </summary>
-        private Crypto m_certF;
+        private Tools m_certF;
         /// <summary>
         /// Step state for the Next button: 2000 means the code has not been fetched yet, 1001 means
         /// it was fetched and the next click enrols the profile. Only these two values are ever
@@ -37,7 +38,7 @@ namespace App
         {
             InitializeComponent();
 
-            m_certF = new Crypto();
+            m_certF = new Tools();
 
         }
 
@@ -85,7 +86,7 @@ namespace App
 
             // Substring(0, 8) throws ArgumentOutOfRangeException when the identifier's string form
             // has fewer than 8 characters, and navigation then fails before the page is usable.
-            m_iv = MainApp.m_identyfikatorUrzadzenia.ToString().Substring(0, 8).OdbSha();
+            m_iv = MainApp.m_udid.ToString().Substring(0, 8).OdbSha();
             // The udid and m_iv are joined with one space; the same pair is written to the log and
             // signed in UstalProfil, so changing the separator changes what the service receives.
             m_sha2 = MainApp.m_udid + " " + m_iv;
@@ -115,20 +116,20 @@ namespace App
             // 16 characters, the device code at least 1, the new password at least 8, and the two
             // password boxes must match exactly.
             if (MainApp.m_udid.Length < 16)
-                error = LocalizedText.msg_errDecrypt;
+                error = Lang.msg_errDecrypt;
             else if (CodeInput.Text.Length < 1)
-                error = LocalizedText.msg_zlyIdentyfikatorUrzadzenia;
+                error = Lang.msg_zlyIdentyfikatorUrzadzenia;
             else if (PasswordInput.Password.Length < 8)
-                error = LocalizedText.msg_podajHaslo;
+                error = Lang.msg_podajHaslo;
             else if (PasswordInput.Password != ConfirmPasswordInput.Password)
-                error = LocalizedText.msg_zmianaHasla;
+                error = Lang.msg_zmianaHasla;
             if (error.Length > 0)
             {
-                MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(error, LocalizedText.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(error, Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 return;
             }
 
-            Diagnostics2.Write("log udid=" + MainApp.m_udid + " " + m_iv + " ");
+            LogPracy.zapiszOk("log udid=" + MainApp.m_udid + " " + m_iv + " ");
 
             // Each step ends with return, so a single click never runs both steps.
             if (m_stanLogowania == 2000)
@@ -140,8 +141,8 @@ namespace App
                 }
                 catch (Exception ex)
                 {
-                    MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(LocalizedText.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), LocalizedText.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
-                    Diagnostics2.WriteError("UstalKod " + MainApp.WyjatekKomunikat(ex));
+                    MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(Lang.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    LogPracy.zapiszError("UstalKod " + MainApp.WyjatekKomunikat(ex));
                     return;
                 }
 
@@ -166,24 +167,24 @@ namespace App
                 }
                 catch (Exception ex)
                 {
-                    MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(LocalizedText.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), LocalizedText.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
-                    Diagnostics2.WriteError("UstalProfil " + MainApp.WyjatekKomunikat(ex));
+                    MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(Lang.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    LogPracy.zapiszError("UstalProfil " + MainApp.WyjatekKomunikat(ex));
                     return;
                 }
 
                 // The profile is built from the device code, m_iv and the service reply, joined
                 // with single spaces. The parser is given no other separator, so the order
                 // matters.
-                Profil p = JsonMojNserializer.Deserializuj(CodeInput.Text + " " + m_iv + " " + kod2);
+                Profil p = new Profil(CodeInput.Text + " " + m_iv + " " + kod2);
 
 
                 // The profile is saved before the certificate check and before navigation, so it
                 // stays saved even when a later step throws.
-                Konfig.ZapiszProfil(MainApp.Config, p);
-                bool tod = m_certF.SprawdzCertyfikatTransakcyjny();
-                Diagnostics2.Write("prefix=" + p.m_prefix + " id=" + p.m_identyfikator + " key=" + MainApp.m_udid + " " + m_iv);
+                MainApp.Config.profile.Add(p);
+                m_certF.cfg_zapisz();
+                LogPracy.zapiszOk("prefix=" + p.Code + " id=" + p.Uid + " key=" + MainApp.m_udid + " " + m_iv);
 
-                var bbc = MainApp.CreateBBCode();
+                var bbc = new BBCodeBlock();
                 try
                 {
                     // Navigation errors are swallowed on purpose: the profile is already saved at
@@ -212,14 +213,14 @@ namespace App
             try
             {
                 client = new CYLETOR_PPSoapClient(MainApp.binding, MainApp.m_adres);
-                client.Endpoint.Behaviors.Add(MainApp.cyletorAppCert);
+                client.ClientCredentials.ClientCertificate.Certificate = MainApp.cyletorAppCert;
                 // SecurityProtocol and the validation callback are process-wide
                 // ServicePointManager settings, so assigning them here affects every later HTTP
                 // call in the application.
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback = null;
 
-                int rs = client.Transakcja(m_sha2, CodeInput.Text, "", 1, "", out rc, out status, out syserr, out ser);
+                int rs = client.prox(m_sha2, CodeInput.Text, "", 1, "", out rc, out status, out syserr, out ser);
 
                 try
                 {
@@ -227,7 +228,7 @@ namespace App
                     // catch ignores every failure so it can never block enrolment.
                     if (!Debugger.IsAttached)
                     {
-                        int rs2 = client.Transakcja("CzasAplikacjiIntern", CodeInput.Text, "", 2, "", out iRc2, out postAnswer, out responseFromServer, out answerTail);
+                        int rs2 = client.prox("CzasAplikacjiIntern", CodeInput.Text, "", 2, "", out iRc2, out postAnswer, out responseFromServer, out answerTail);
                         if (iRc2 == 0)
                         {
                             if (!string.IsNullOrEmpty(responseFromServer))
@@ -253,10 +254,10 @@ namespace App
                 // the message, in the form "message^code^detail".
                 if (MainApp.WyjatekKod(e) == 403 || MainApp.WyjatekKod(e) == 500)
                 {
-                    throw new Exception(LocalizedText.msg_errConnection);
+                    throw new Exception(Lang.msg_errConnection);
                 }
                 else
-                    throw new Exception(LocalizedText.msg_noConnection + "^" + MainApp.WyjatekKod(e).ToString() + "^" + MainApp.WyjatekKomunikat(e));
+                    throw new Exception(Lang.msg_noConnection + "^" + MainApp.WyjatekKod(e).ToString() + "^" + MainApp.WyjatekKomunikat(e));
             }
 
             // rc is read only after the try block, so a transport failure throws above and never
@@ -279,18 +280,19 @@ namespace App
 
             // tKod is set on the shared current profile before the certificate lookup, so it stays
             // set even when this method throws.
-            MainApp.CurrentProfile.tKod = pkod;
-            Certificate cert = m_certF.ZnajdzCertyfikat(MainApp.CurrentProfile.tListaCertow);
+            MainApp.CurrentProfile.zaladujListeCertow(pkod);
+            CertBankowy cert = m_certF.wybierzCert(MainApp.CurrentProfile.tListaCertow);
             if (cert == null)
-                throw new Exception(LocalizedText.msg_brakKlucza);
-            podpis = m_certF.Podpisz(cert, m_sha2, out klucz);
+                throw new Exception(Lang.msg_brakKlucza);
+            podpis = m_certF.podpisz(cert, m_sha2);
+            klucz = cert.sn;
             // tCertOK is reset right after signing, before the empty-signature check, so the reset
             // happens whether or not signing worked.
-            MainApp.CurrentProfile.tCertOK.Reset();
+            MainApp.CurrentProfile.tCertOK.czysc();
             if (podpis == "")
                 throw new Exception("Błąd podpisu");
 
-            string dane = cert.tTresc;
+            string dane = cert.snNoe;
             Autoryzacja.WczytajHasloProfilu(MainApp.CurrentProfile);
             string k = PasswordInput.Password.OdbSha2();
             // Fields are joined with single spaces in this order: certificate, signature, password
@@ -301,18 +303,18 @@ namespace App
             try
             {
                 CYLETOR_PPSoapClient client = new CYLETOR_PPSoapClient(MainApp.binding, MainApp.m_adres);
-                client.Endpoint.Behaviors.Add(MainApp.cyletorAppCert);
+                client.ClientCredentials.ClientCertificate.Certificate = MainApp.cyletorAppCert;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback = null;
 
-                int rs = client.Transakcja(m_sha2, CodeInput.Text, "", 3, dane, out rc, out status, out syserr, out fullcert);
+                int rs = client.prox(m_sha2, CodeInput.Text, "", 3, dane, out rc, out status, out syserr, out fullcert);
             }
             catch (Exception e)
             {
                 Debug.WriteLine(MainApp.WyjatekKomunikat(e));
                 if (MainApp.WyjatekKod(e) == 403 || MainApp.WyjatekKod(e) == 500)
                 {
-                    throw new Exception(LocalizedText.msg_errConnection);
+                    throw new Exception(Lang.msg_errConnection);
                 }
                 // A bare throw keeps the original exception and stack trace for codes other than
                 // 403 and 500.

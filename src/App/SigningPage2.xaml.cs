@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.ModernUI.Windows.Navigation;
+using mideLio;
 
 namespace App
 {
@@ -15,7 +16,7 @@ namespace App
         /// Bound to entriesGrid in the constructor. It is refilled in place with Clear and Add
         /// rather than replaced, so the grid keeps showing this same collection.
         /// </summary>
-        private System.Collections.ObjectModel.ObservableCollection<Group> m_listaGrup_O = new System.Collections.ObjectModel.ObservableCollection<Group>();
+        private System.Collections.ObjectModel.ObservableCollection<GrupaPrzelewow> m_listaGrup_O = new System.Collections.ObjectModel.ObservableCollection<GrupaPrzelewow>();
         /// <summary>
         /// Order code from the last server reply. Empty means no pending order: the three code
         /// buttons then do nothing, and CzyscOgoleAS hides codePanel.
@@ -44,11 +45,11 @@ new System.Collections.Generic.Dictionary<string, string>();
             System.Diagnostics.Trace.WriteLine("Entering fcn");
             InitializeComponent();
 
-            userInfoText.Text = MainApp.CurrentProfile.NazwaUzytkownika + StringConstants.Get(18850) + MainApp.CurrentProfile.NazwaFirmy;
+            userInfoText.Text = MainApp.CurrentProfile.tKlient + StringConstants.Get(18850) + MainApp.CurrentProfile.Unit;
 
             // Clears any group picked earlier, so the details page never starts from an old
             // selection.
-            MainApp.m_zaznaczonaGrupa.Wyczysc();
+            MainApp.m_zaznaczonaGrupa.czysc();
             entriesGrid.ItemsSource = m_listaGrup_O;
         }
 
@@ -57,7 +58,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             System.Diagnostics.Trace.WriteLine("Entering fcn");
 
             // Repeated on every navigation, not only when the page is constructed.
-            userInfoText.Text = MainApp.CurrentProfile.NazwaUzytkownika + StringConstants.Get(18850) + MainApp.CurrentProfile.NazwaFirmy;
+            userInfoText.Text = MainApp.CurrentProfile.tKlient + StringConstants.Get(18850) + MainApp.CurrentProfile.Unit;
 
             // The result is always false. The order data arrives later in czyJestZlecenieAS_Odp.
             bool b = this.AktualizacjaInformacjiOZleceniu();
@@ -84,16 +85,16 @@ new System.Collections.Generic.Dictionary<string, string>();
             {
                 // The button sits in the row template, so its DataContext is that row's Group. If
                 // the sender is not a Button, the outer catch logs the exception.
-                var grupa_Info = (sender as System.Windows.Controls.Button).DataContext as Group;
+                var grupa_Info = (sender as System.Windows.Controls.Button).DataContext as GrupaPrzelewow;
                 if (grupa_Info == null)
                 {
-                    Diagnostics2.LogError("grupa_Info == null");
+                    LogPracy.zapiszError("grupa_Info == null");
                     return;
                 }
 
                 // Stored on MainApp before navigating, so the page behind the link can read the
                 // chosen group.
-                MainApp.m_zaznaczonaGrupa.Wczytaj(grupa_Info);
+                MainApp.m_zaznaczonaGrupa.kopiujZ(grupa_Info);
 
                 FirstFloor.ModernUI.Windows.Controls.BBCodeBlock wiadomoscBBCode = new FirstFloor.ModernUI.Windows.Controls.BBCodeBlock();
 
@@ -105,12 +106,12 @@ new System.Collections.Generic.Dictionary<string, string>();
                 }
                 catch (Exception ex)
                 {
-                    Diagnostics2.LogError("P: nie zdekodowano wiadomosci BBCode" + ex.Message);
+                    LogPracy.zapiszError("P: nie zdekodowano wiadomosci BBCode" + ex.Message);
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.LogError("L: blad odnosnie BBCode = " + ex.Message);
+                LogPracy.zapiszError("L: blad odnosnie BBCode = " + ex.Message);
             }
         }
 
@@ -126,12 +127,12 @@ new System.Collections.Generic.Dictionary<string, string>();
                 }
                 catch (Exception ex)
                 {
-                    Diagnostics2.LogError("P: nie zdekodowano wiadomosci BBCode" + ex.Message);
+                    LogPracy.zapiszError("P: nie zdekodowano wiadomosci BBCode" + ex.Message);
                 }
             }
             catch (Exception ex)
             {
-                Diagnostics2.LogError("L: blad odnosnie BBCode" + ex.Message);
+                LogPracy.zapiszError("L: blad odnosnie BBCode" + ex.Message);
             }
         }
 
@@ -226,10 +227,10 @@ new System.Collections.Generic.Dictionary<string, string>();
                 return false;
             }
 
-            string sprNrAutoryzacyjny = MainApp.CurrentProfile.CzyJestAutoryzacyjny() ? StringConstants.Get(12056) : StringConstants.Get(566);
+            string sprNrAutoryzacyjny = MainApp.CurrentProfile.pokNiezaakceptowane ? StringConstants.Get(12056) : StringConstants.Get(566);
             string separator = StringConstants.Get(19148);
             // Built as flag, separator, profile id, then a trailing separator.
-            string wiadomosc = sprNrAutoryzacyjny + separator + MainApp.CurrentProfile.IdProfilu.ToString() + StringConstants.Get(19148);
+            string wiadomosc = sprNrAutoryzacyjny + separator + MainApp.CurrentProfile.Uid.ToString() + StringConstants.Get(19148);
 
             if (!MainApp.SendProfileRequest(1, wiadomosc, new MainApp.ProfileCompletedHandler(czyJestZlecenieAS_Odp)))
             {
@@ -245,7 +246,7 @@ new System.Collections.Generic.Dictionary<string, string>();
         {
             // A scratch Group used only to test whether each entry parses. A fresh Group is added
             // for every entry that passes.
-            Group o = new Group();
+            GrupaPrzelewow o = new GrupaPrzelewow();
 
             // State is reset before any check, so every failure branch leaves no old code or
             // subject behind.
@@ -259,39 +260,39 @@ new System.Collections.Generic.Dictionary<string, string>();
                 if (completeEvent.Error != null)
                 {
                     var o2 = ModernDialog.ShowMessage(mideLio.Properties.Resources.ConnectionError, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
-                    Diagnostics2.LogError("P: " + completeEvent.Error.Message);
+                    LogPracy.zapiszError("P: " + completeEvent.Error.Message);
                     // Any transport error, non-1 status, null result or missing session logs the
                     // user out and skips CzyscOgoleAS.
                     MainApp.Logout(false);
                     return;
                 }
-                else if (completeEvent._wynikStatus != 1)
+                else if (completeEvent._wyn != 1)
                 {
-                    if (completeEvent._wynikStatus == 0)
+                    if (completeEvent._wyn == 0)
                     {
-                        var o2 = ModernDialog.ShowMessage(mideLio.Properties.Resources.ServerError + StringConstants.Get(260) + completeEvent._wynikMsg, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
-                        Diagnostics2.LogError("P: " + mideLio.Properties.Resources.ServerError + StringConstants.Get(260) + completeEvent._wynikMsg);
+                        var o2 = ModernDialog.ShowMessage(mideLio.Properties.Resources.ServerError + StringConstants.Get(260) + completeEvent._opis, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                        LogPracy.zapiszError("P: " + mideLio.Properties.Resources.ServerError + StringConstants.Get(260) + completeEvent._opis);
                         MainApp.Logout(false);
                         return;
                     }
                     else
                     {
-                        var o2 = ModernDialog.ShowMessage(completeEvent._wynikStatus.ToString() + StringConstants.Get(260) + completeEvent._wynikMsg, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
-                        Diagnostics2.LogError("P: " + completeEvent._wynikStatus.ToString() + StringConstants.Get(260) + completeEvent._wynikMsg);
+                        var o2 = ModernDialog.ShowMessage(completeEvent._wyn.ToString() + StringConstants.Get(260) + completeEvent._opis, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                        LogPracy.zapiszError("P: " + completeEvent._wyn.ToString() + StringConstants.Get(260) + completeEvent._opis);
                         MainApp.Logout(false);
                         return;
                     }
                 }
-                else if (completeEvent.Result == null)
+                else if (completeEvent._odp == null)
                 {
                     var o2 = ModernDialog.ShowMessage(StringConstants.Get(18322), mideLio.Properties.Resources.MessageCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
-                    Diagnostics2.LogError("P: " + completeEvent.Result + "<");
+                    LogPracy.zapiszError("P: " + completeEvent._odp + "<");
                     MainApp.Logout(false);
                     return;
                 }
-                else if (String.IsNullOrEmpty(completeEvent._sesja))
+                else if (String.IsNullOrEmpty(completeEvent._s2))
                 {
-                    Diagnostics2.LogError("P: Wrong _sesja response.");
+                    LogPracy.zapiszError("P: Wrong _sesja response.");
                     MainApp.Logout(false);
                     return;
                 }
@@ -299,12 +300,12 @@ new System.Collections.Generic.Dictionary<string, string>();
                 {
                     // Session token kept for later requests. It must be present before the body is
                     // read.
-                    MainApp.m_sesja = completeEvent._sesja;
+                    MainApp.m_sesja = completeEvent._s2;
                 }
 
-                if (!String.IsNullOrEmpty(completeEvent.Result))
+                if (!String.IsNullOrEmpty(completeEvent._odp))
                 {
-                    string wynik = completeEvent.Result;
+                    string wynik = completeEvent._odp;
 
                     try
                     {
@@ -353,8 +354,8 @@ new System.Collections.Generic.Dictionary<string, string>();
                             string[] i2 = listaInf.Split(new char[] { '|' });
                             foreach (string opis in i2)
                             {
-                                if (o.Wczytaj(opis)) m_listaGrup_O.Add(new Group(opis));
-                                o.Wyczysc();
+                                if (o.parsuj(opis)) m_listaGrup_O.Add(new GrupaPrzelewow(opis));
+                                o.czysc();
                             }
                         }
 
@@ -365,7 +366,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             catch (Exception ex)
             {
                 var o2 = ModernDialog.ShowMessage(ex.Message, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
-                Diagnostics2.LogError("O:" + ex.Message);
+                LogPracy.zapiszError("O:" + ex.Message);
             }
 
             // Reached after parsing, even when an exception was caught, but never after the logout
@@ -406,7 +407,7 @@ new System.Collections.Generic.Dictionary<string, string>();
                 codePanel.Visibility = System.Windows.Visibility.Collapsed;
             }
 
-            if (error_O.Length > 0 && MainApp.CurrentProfile.CzyJestRSAwiSerpis())
+            if (error_O.Length > 0 && MainApp.CurrentProfile.pokKontrah)
             {
                 contractorPanel.Visibility = System.Windows.Visibility.Visible;
                 infoText.Text = error_O;
@@ -481,7 +482,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             string status = "";
             string podpis = "";
             string dane = "";
-            Crypto crypto = new Crypto();
+            Tools crypto = new Tools();
 
             // With no certificates the user is told, and nothing is sent to the server.
             if (MainApp.CurrentProfile.tListaCertow.Count() == 0)
@@ -490,7 +491,7 @@ new System.Collections.Generic.Dictionary<string, string>();
                 return false;
             }
 
-            Certificate certyfikat = crypto.WybierzCertyfikat(MainApp.CurrentProfile.tListaCertow);
+            CertBankowy certyfikat = crypto.wybierzCert(MainApp.CurrentProfile.tListaCertow);
             if (certyfikat == null)
             {
                 System.Windows.MessageBoxResult o = ModernDialog.ShowMessage(mideLio.Properties.Resources.CertificateNotFound, mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
@@ -499,7 +500,8 @@ new System.Collections.Generic.Dictionary<string, string>();
 
             // Podpisz also fills dane, which goes last in the request. An empty signature returns
             // false without any message.
-            podpis = crypto.Podpisz(certyfikat, m_showMySubject, out dane);
+            podpis = crypto.podpisz(certyfikat, m_showMySubject);
+            dane = certyfikat.sn;
             if (podpis.Length > 0)
             {
                 try
@@ -510,7 +512,7 @@ new System.Collections.Generic.Dictionary<string, string>();
                     {
                         m_showMySubject,
                         StringConstants.Get(19148),
-                        certyfikat.PodajSeryjny(),
+                        certyfikat.snNoe,
                         StringConstants.Get(19148),
                         podpis,
                         StringConstants.Get(19148),

@@ -25,14 +25,13 @@ namespace App
     public partial class MainApp : Application
     {
         public static string wersja;
-        public static int wersjaNOE { get; private set; } = 3;
+        public static int wersjaNOE { get; set; } = 3;
         public static bool wersjaNOESprawdzona { get; set; } = false;
         public static bool hashSHA256 { get; private set; } = false;
 
         public static bool DebugMode = false;
 
         private Crypto m_crypto;
-        private bool _contentLoaded;
 
         static public void ApplyTimeoutSettings(int e)
         {
@@ -94,7 +93,7 @@ namespace App
                     gdzieLog = Config.gdzieLog;
                 }
                 catch { }
-                Diagnostics2.Configure(gdzieLog, czyLog);
+                mideLio.LogPracy.setEnv(gdzieLog, czyLog);
 
             }
             catch (Exception ex)
@@ -190,7 +189,7 @@ namespace App
 
             if (cng2.Length < 33)
             {
-                Diagnostics2.Error(StringConstants.Get(572) + cng0);
+                mideLio.LogPracy.zapiszError(StringConstants.Get(572) + cng0);
                 cng0 = StringConstants.Get(653) + cng2;
 
             }
@@ -241,40 +240,6 @@ namespace App
                 }
             }
             return false;
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void LoadComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-
-            #line 5 "..\..\..\core\entry\App.xaml"
-            this.StartupUri = new System.Uri(StringConstants.Get(919), System.UriKind.Relative);
-
-            #line default
-            #line hidden
-            System.Uri resourceLocater = new System.Uri(StringConstants.Get(954), System.UriKind.Relative);
-
-            #line 1 "..\..\..\core\entry\App.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-
-            #line default
-            #line hidden
-        }
-
-        [System.STAThreadAttribute()]
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public static void Main()
-        {
-            App.MainApp app = new App.MainApp();
-            app.LoadComponent();
-            app.Run();
         }
     }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Management;
 using System.Windows;
 using System.Windows.Media.Animation;
+using App;
 
 namespace mideLio
 {
@@ -45,7 +46,7 @@ namespace mideLio
                         LogPracy.zapiszError("Brak włączonego i aktualnego oprogramowania antywirusowego.");
                     }
                 }
-                else App.czyAntywirus = true;
+                else MainApp.czyAntywirus = true;
             }
             else if (czyTimeout)
             {
@@ -56,7 +57,7 @@ namespace mideLio
             }
             // No profiles means first run, so the start page opens. Otherwise the login page
             // opens.
-            ileProfili = App.m_cfg.profile.Count();
+            ileProfili = MainApp.Config.profile.Count();
             // przejście do strony startowej przy pierwszym uruchomieniu programu
             if (ileProfili == 0)
                 ContentSource = new Uri("/Pages/StronaStartowa.xaml", UriKind.Relative);
@@ -131,7 +132,7 @@ namespace mideLio
             string ret = "";
             // Produces a text like " ver. <progVer> <wersjaNOE>; .NET: 4.6.2; OS: Windows 10
             // <Version>", which is appended to the start log entry.
-            ret = " ver. " + App.progVer + " " + App.wersjaNOE + "; .NET: ";
+            ret = " ver. " + MainApp.wersja + " " + MainApp.wersjaNOE + "; .NET: ";
             // The 32-bit view is used here, unlike the antivirus check.
             using (RegistryKey ndpKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full\"))
             {

@@ -36,13 +36,13 @@ namespace mideLio
         public string tListaJednostek { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public System.Collections.Generic.List<App.Account> tListaRach = new System.Collections.Generic.List<App.Account>();
+        public System.Collections.Generic.List<Rachunek> tListaRach = new System.Collections.Generic.List<Rachunek>();
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public App.Certificate tCertOK = new App.Certificate();
+        public CertBankowy tCertOK = new CertBankowy();
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public System.Collections.Generic.List<App.Certificate> tListaCertow = new System.Collections.Generic.List<App.Certificate>();
+        public System.Collections.Generic.List<CertBankowy> tListaCertow = new System.Collections.Generic.List<CertBankowy>();
 
         public Profil()
         {
@@ -171,7 +171,7 @@ namespace mideLio
             tListaJednostek = "";
 
             tListaRach.Clear();
-            tCertOK.Clear();
+            tCertOK.czysc();
             tListaCertow.Clear();
         }
 
@@ -194,7 +194,7 @@ namespace mideLio
             tListaJednostek = "";
 
             tListaRach.Clear();
-            tCertOK.Clear();
+            tCertOK.czysc();
             tListaCertow.Clear();
         }
 
@@ -224,7 +224,7 @@ namespace mideLio
             }
             catch
             {
-                App.Diagnostics2.Error(App.StringConstants.Get(13981));
+                LogPracy.zapiszError(App.StringConstants.Get(13981));
 
             }
 
@@ -238,11 +238,11 @@ namespace mideLio
             tListaCertow.Clear();
             if (snListaWej == "")
             {
-                App.Diagnostics2.Error(App.StringConstants.Get(14028));
+                LogPracy.zapiszError(App.StringConstants.Get(14028));
                 return;
             }
 
-            App.Diagnostics2.Info(App.StringConstants.Get(14077) + snListaWej);
+            LogPracy.zapiszOk(App.StringConstants.Get(14077) + snListaWej);
 
             string[] snLista = snListaWej.Split(new char[] { (char)App.IntConstants.Get(868) });
 
@@ -266,8 +266,8 @@ namespace mideLio
                         // plain entries use the same text as both cert and name.
                         if (item.Contains((char)10))
                         {
-                            cert = App.Crypto.GetField(4, item, (char)10);
-                            nazwa = App.Crypto.GetField(14, item, (char)20);
+                            cert = Tools.entry(4, item, (char)10);
+                            nazwa = Tools.entry(14, item, (char)20);
                             kosw = true;
                         }
                         else
@@ -275,7 +275,7 @@ namespace mideLio
                             cert = item;
                             nazwa = item;
                         }
-                        tListaCertow.Add(new App.Certificate(cert, nazwa, kosw));
+                        tListaCertow.Add(new CertBankowy(cert, nazwa, kosw));
                     }
                     catch
                     {
@@ -283,7 +283,7 @@ namespace mideLio
 #pragma warning restore IDE0019 // Użyj dopasowania wzorca
                 }
             }
-            App.Diagnostics2.Info(App.StringConstants.Get(14104) + tListaCertow.Count().ToString());
+            LogPracy.zapiszOk(App.StringConstants.Get(14104) + tListaCertow.Count().ToString());
         }
 
         /// <summary>

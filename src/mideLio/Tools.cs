@@ -11,6 +11,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Xml.Serialization;
 using FirstFloor.ModernUI.Windows.Controls;
+using App;
 
 namespace mideLio
 {
@@ -40,12 +41,12 @@ namespace mideLio
         /// </summary>
         public CertBankowy wybierzCert(List<CertBankowy> listaCrt)
         {
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             CertBankowy cert = null;
             
-            if (App.m_pp.tCertOK.cert != null)
+            if (MainApp.CurrentProfile.tCertOK.cert != null)
             {
-                cert = App.m_pp.tCertOK;
+                cert = MainApp.CurrentProfile.tCertOK;
             }
             else
             {
@@ -172,7 +173,7 @@ namespace mideLio
                 if (cert.cert == null)
                     cert = null;
 
-                App.IdleReset();
+                MainApp.ResetIdleTimer();
             }
 
             return cert;
@@ -190,9 +191,9 @@ namespace mideLio
                 sp = podpisz(cb.cert, doPodpisu);
 
             if (sp.Length > 1)
-                App.m_pp.tCertOK.kopiujZ(cb);
+                MainApp.CurrentProfile.tCertOK.kopiujZ(cb);
             else
-                App.m_pp.tCertOK.czysc();
+                MainApp.CurrentProfile.tCertOK.czysc();
 
             return sp;
         }
@@ -205,7 +206,7 @@ namespace mideLio
         private string podpisz(X509Certificate2 cert, string doPodpisu)
         {
             string e = "";
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             try
             {
                 RSACryptoServiceProvider RSACsp = null;
@@ -240,7 +241,7 @@ namespace mideLio
                 Console.WriteLine(ex.Message);
                 ModernDialog.ShowMessage(ex.Message + "\r\nProszę upewnić się że wybrano odpowiedni certyfikat,\r\noraz że karta kryptograficzna jest w czytniku.", Languages.Lang.msg_err, MessageBoxButton.OK);
             }
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
 
             return e;
 
@@ -263,7 +264,7 @@ namespace mideLio
                 if (RSACsp == null)
                 {
                     ModernDialog.ShowMessage("Wybrany certyfikat nie posiada klucza prywatnego.", Languages.Lang.msg_err, MessageBoxButton.OK);
-                    App.m_pp.tCertOK.cert = null;
+                    MainApp.CurrentProfile.tCertOK.cert = null;
                     return "";
                 }
 
@@ -278,7 +279,7 @@ namespace mideLio
             {
                 e = "";
                 LogPracy.zapiszError("błąd odszyfrowania kodu: " + ex.Message);
-                App.m_pp.tCertOK.cert = null;
+                MainApp.CurrentProfile.tCertOK.cert = null;
                 Console.WriteLine(ex.Message);
             }
 
@@ -369,7 +370,7 @@ namespace mideLio
                 using (var writer = new FileStream(plik, FileMode.Create))
                 {
                     var ser = new XmlSerializer(typeof(mideLioCfg));
-                    ser.Serialize(writer, App.m_cfg);
+                    ser.Serialize(writer, MainApp.Config);
                 }
 
                 czyOk = true;
@@ -401,7 +402,7 @@ namespace mideLio
                 using (var reader = new StreamReader(plik))
                 {
                     var ser = new XmlSerializer(typeof(mideLioCfg));
-                    App.m_cfg = (mideLioCfg)ser.Deserialize(reader);
+                    MainApp.Config = (mideLioCfg)ser.Deserialize(reader);
                 }
 
                 czyOk = true;
@@ -423,10 +424,10 @@ namespace mideLio
             if (uid.Length < 1)
                 return;
 
-            Profil p1 = App.m_cfg.profile.SingleOrDefault(pr => pr.uid == uid);
+            Profil p1 = MainApp.Config.profile.SingleOrDefault(pr => pr.Uid == uid);
 
             if (p1 != null)
-                App.m_cfg.profile.Remove(p1);
+                MainApp.Config.profile.Remove(p1);
 
             cfg_zapisz();
         }

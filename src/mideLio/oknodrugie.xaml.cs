@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
+using App;
 
 namespace mideLio
 {
@@ -25,7 +26,7 @@ namespace mideLio
             DispatcherPriority.ApplicationIdle, new EventHandler(Idle_Tick), System.Windows.Application.Current.Dispatcher);
             // Resets the shared idle counter first, so time left over from an earlier window does
             // not count toward logout.
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             mIdle.IsEnabled = true;
         }
 
@@ -36,14 +37,14 @@ namespace mideLio
         {
             // Adds one second per tick; other code resets App.idleTime through App.IdleReset on
             // user actions.
-            App.idleTime = App.idleTime.Add(TimeSpan.FromSeconds(1));
+            MainApp.idleTime = MainApp.idleTime.Add(TimeSpan.FromSeconds(1));
             // Over 10 minutes the timer is stopped before logging out, so wyloguj is called only
             // once. czyTimeout tells OknoPierwsze that the logout was caused by timeout.
-            if (App.idleTime > TimeSpan.FromMinutes(10))
+            if (MainApp.idleTime > TimeSpan.FromMinutes(10))
             {
                 mIdle.IsEnabled = false;
                 OknoPierwsze.czyTimeout = true;
-                App.wyloguj();
+                MainApp.Logout(false);
             }
 
             if (LogPracy.trybDebug)
@@ -59,7 +60,7 @@ namespace mideLio
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             mIdle.IsEnabled = false;
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             base.OnClosing(e);
         }
 

@@ -208,6 +208,36 @@ namespace mideLio.Languages {
             }
         }
         
+        public static string m_jednostka {
+            get {
+                return ResourceManager.GetString("m_jednostka", resourceCulture);
+            }
+        }
+        
+        public static string m_podpiszZaz {
+            get {
+                return ResourceManager.GetString("m_podpiszZaz", resourceCulture);
+            }
+        }
+        
+        public static string m_rachunek {
+            get {
+                return ResourceManager.GetString("m_rachunek", resourceCulture);
+            }
+        }
+        
+        public static string msg_akcept {
+            get {
+                return ResourceManager.GetString("msg_akcept", resourceCulture);
+            }
+        }
+        
+        public static string msg_all {
+            get {
+                return ResourceManager.GetString("msg_all", resourceCulture);
+            }
+        }
+        
         public static string msg_brakKlucza {
             get {
                 return ResourceManager.GetString("msg_brakKlucza", resourceCulture);
@@ -220,6 +250,18 @@ namespace mideLio.Languages {
             }
         }
         
+        public static string msg_brakPrzelewow {
+            get {
+                return ResourceManager.GetString("msg_brakPrzelewow", resourceCulture);
+            }
+        }
+        
+        public static string msg_cel {
+            get {
+                return ResourceManager.GetString("msg_cel", resourceCulture);
+            }
+        }
+        
         public static string msg_certKom1 {
             get {
                 return ResourceManager.GetString("msg_certKom1", resourceCulture);
@@ -229,6 +271,12 @@ namespace mideLio.Languages {
         public static string msg_certKom2 {
             get {
                 return ResourceManager.GetString("msg_certKom2", resourceCulture);
+            }
+        }
+        
+        public static string msg_details {
+            get {
+                return ResourceManager.GetString("msg_details", resourceCulture);
             }
         }
         
@@ -274,9 +322,21 @@ namespace mideLio.Languages {
             }
         }
         
+        public static string msg_kliknijOdswiezListe {
+            get {
+                return ResourceManager.GetString("msg_kliknijOdswiezListe", resourceCulture);
+            }
+        }
+        
         public static string msg_kod {
             get {
                 return ResourceManager.GetString("msg_kod", resourceCulture);
+            }
+        }
+        
+        public static string msg_kwota {
+            get {
+                return ResourceManager.GetString("msg_kwota", resourceCulture);
             }
         }
         
@@ -295,6 +355,12 @@ namespace mideLio.Languages {
         public static string msg_listaPrzelewowPaczka {
             get {
                 return ResourceManager.GetString("msg_listaPrzelewowPaczka", resourceCulture);
+            }
+        }
+        
+        public static string msg_nadawca {
+            get {
+                return ResourceManager.GetString("msg_nadawca", resourceCulture);
             }
         }
         
@@ -322,6 +388,24 @@ namespace mideLio.Languages {
             }
         }
         
+        public static string msg_nr_sesji {
+            get {
+                return ResourceManager.GetString("msg_nr_sesji", resourceCulture);
+            }
+        }
+        
+        public static string msg_odbiorca {
+            get {
+                return ResourceManager.GetString("msg_odbiorca", resourceCulture);
+            }
+        }
+        
+        public static string msg_odswierz {
+            get {
+                return ResourceManager.GetString("msg_odswierz", resourceCulture);
+            }
+        }
+        
         public static string msg_operacjaNieudana {
             get {
                 return ResourceManager.GetString("msg_operacjaNieudana", resourceCulture);
@@ -331,6 +415,12 @@ namespace mideLio.Languages {
         public static string msg_podajHaslo {
             get {
                 return ResourceManager.GetString("msg_podajHaslo", resourceCulture);
+            }
+        }
+        
+        public static string msg_podpWybrane {
+            get {
+                return ResourceManager.GetString("msg_podpWybrane", resourceCulture);
             }
         }
         
@@ -364,9 +454,39 @@ namespace mideLio.Languages {
             }
         }
         
+        public static string msg_przyj {
+            get {
+                return ResourceManager.GetString("msg_przyj", resourceCulture);
+            }
+        }
+        
+        public static string msg_realizacjaPl {
+            get {
+                return ResourceManager.GetString("msg_realizacjaPl", resourceCulture);
+            }
+        }
+        
+        public static string msg_tytulPrzelewu {
+            get {
+                return ResourceManager.GetString("msg_tytulPrzelewu", resourceCulture);
+            }
+        }
+        
+        public static string msg_wstecz {
+            get {
+                return ResourceManager.GetString("msg_wstecz", resourceCulture);
+            }
+        }
+        
         public static string msg_wymaganeLogowanie {
             get {
                 return ResourceManager.GetString("msg_wymaganeLogowanie", resourceCulture);
+            }
+        }
+        
+        public static string msg_zapl {
+            get {
+                return ResourceManager.GetString("msg_zapl", resourceCulture);
             }
         }
         
@@ -409,6 +529,18 @@ namespace mideLio.Languages {
         public static string msg_zmianaHaslaOk {
             get {
                 return ResourceManager.GetString("msg_zmianaHaslaOk", resourceCulture);
+            }
+        }
+        
+        public static string msg_znaczniki {
+            get {
+                return ResourceManager.GetString("msg_znaczniki", resourceCulture);
+            }
+        }
+        
+        public static string msg_zrod {
+            get {
+                return ResourceManager.GetString("msg_zrod", resourceCulture);
             }
         }
         

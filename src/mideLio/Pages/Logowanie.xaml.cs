@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using App;
 
 namespace mideLio.Pages
 {
@@ -14,7 +15,7 @@ namespace mideLio.Pages
         /// <summary>
         /// The page shift is restored from the last login, so the list reopens on the same page.
         /// </summary>
-        int pr_Shift = App.m_lastShift;
+        int pr_Shift = MainApp.m_lastShift;
         Profil pp = new Profil();
         Tools tools = new Tools();
 
@@ -24,23 +25,23 @@ namespace mideLio.Pages
 
             // Reaching this page while the second window is main means a logout: the server is
             // told, and the first window replaces the second.
-            if (App.Current.MainWindow.Name == "oknoDrugie")
+            if (MainApp.Current.MainWindow.Name == "oknoDrugie")
             {
-                App.zapytajAS(13, "", czyWylogowanyAS_Odp);
+                MainApp.SendProfileRequest(13, "", czyWylogowanyAS_Odp);
                 OknoPierwsze np = new OknoPierwsze();
                 Application.Current.MainWindow.Close();
                 np.Show();
                 Application.Current.MainWindow = np;
-                LogPracy.zapiszOk(App.m_pp.nazwa + " wylogowany");
+                LogPracy.zapiszOk(MainApp.CurrentProfile.Name + " wylogowany");
             }
 
-            App.m_akcja = "";
-            App.czyZalogowany = false;
-            App.m_zaznaczonaGrupa.czysc();
-            App.m_sesja = "";
-            App.m_pp.czysc();
+            MainApp.CurrentAction = "";
+            MainApp.czyZalogowany = false;
+            MainApp.m_zaznaczonaGrupa.czysc();
+            MainApp.m_sesja = "";
+            MainApp.CurrentProfile.Clear();
 
-            if (App.jezyk == "pl")
+            if (MainApp.Language == "pl")
             {
                 btnLangEn.Visibility = System.Windows.Visibility.Visible;
                 btnLangPl.Visibility = System.Windows.Visibility.Collapsed;
@@ -68,7 +69,7 @@ namespace mideLio.Pages
         }
         private void initOkna() 
         {
-            pr_Ilosc = App.m_cfg.profile.Count();
+            pr_Ilosc = MainApp.Config.profile.Count();
             if (pr_Ilosc < 1) 
             {
                 BBCodeBlock bb = new BBCodeBlock(); ;
@@ -104,7 +105,7 @@ namespace mideLio.Pages
     
             try
             {
-                pr_Ilosc = App.m_cfg.profile.Count();
+                pr_Ilosc = MainApp.Config.profile.Count();
                 // Number of profiles still to show from the current page start, capped at the four
                 // panels; e.g. 6 profiles with shift 4 gives 2, so only st1 and st2 are shown.
                 pl_ilosc = pr_Ilosc - pr_Shift;
@@ -118,10 +119,10 @@ namespace mideLio.Pages
                 if (pr_Ilosc-pr_Shift > 4) btnNext.Visibility = System.Windows.Visibility.Visible;
                 if (pr_Shift > 0) btnPrev.Visibility = System.Windows.Visibility.Visible;
     
-                if (pp.uid == "") gg = App.m_lastProfUid;
+                if (pp.Uid == "") gg = MainApp.m_lastProfUid;
                 // A profile picked on this page wins over the last profile that logged in; this
                 // assignment overrides the line above in every case.
-                gg = pp.uid == "" ? App.m_lastProfUid : pp.uid;
+                gg = pp.Uid == "" ? MainApp.m_lastProfUid : pp.Uid;
                 // With no remembered profile, the first panel is picked only on the first page.
                 if(gg=="" && pr_Shift==0) akt = 1;
     
@@ -136,13 +137,13 @@ namespace mideLio.Pages
                     TextBlock tb; tb = (TextBlock)this.FindName(tb_name);
                     // Panel i maps to profile index i+pr_Shift-1, so panel 1 with shift 2 is the
                     // third profile in the list.
-                    if (tb != null) tb.Text = App.m_cfg.profile[i+pr_Shift-1].nazwa;
+                    if (tb != null) tb.Text = MainApp.Config.profile[i+pr_Shift-1].Name;
                     ModernButton mb; mb = (ModernButton)this.FindName(btn_name);
-                    if (mb != null) mb.ToolTip = App.m_cfg.profile[i+pr_Shift-1].opis;
+                    if (mb != null) mb.ToolTip = MainApp.Config.profile[i+pr_Shift-1].Description;
     
                     if(gg != "")
                     { 
-                        if(App.m_cfg.profile[i+pr_Shift-1].uid== gg) akt = i;
+                        if(MainApp.Config.profile[i+pr_Shift-1].Uid== gg) akt = i;
                     }
                 }
 
@@ -160,7 +161,7 @@ namespace mideLio.Pages
             string st_name = "";
             
             tbP1.Password = "";
-            pp.czysc();
+            pp.Clear();
 
             // The clamp uses the total profile count, not the number of visible panels, so the
             // shifted index below can still run past the list and land in the catch.
@@ -176,8 +177,8 @@ namespace mideLio.Pages
             {
                 // pp keeps a copy of the chosen profile; App.m_pp is filled only after a
                 // successful login.
-                pp.kopiuj(App.m_cfg.profile[i+pr_Shift-1]);
-                tbOpis.Text = pp.opis + "    " + pp.nazwaBanku;
+                pp.CopyFrom(MainApp.Config.profile[i+pr_Shift-1]);
+                tbOpis.Text = pp.Description + "    " + pp.nazwaBanku;
 
                 StackPanel st; st = (StackPanel)this.FindName(st_name);
                 if (st != null) st.Background = new SolidColorBrush(Color.FromArgb(255, 228, 228, 228));
@@ -220,13 +221,13 @@ namespace mideLio.Pages
         }
         private void btnLang_Click(object sender, RoutedEventArgs e)
         {
-            if (App.jezyk == "pl")
+            if (MainApp.Language == "pl")
             {
-                App.ustawJezyk("en");
+                MainApp.SetLanguage("en");
             }
             else
             {
-                App.ustawJezyk("pl");
+                MainApp.SetLanguage("pl");
             }
             OknoPierwsze np = new OknoPierwsze();
             Application.Current.MainWindow.Close();
@@ -254,7 +255,7 @@ namespace mideLio.Pages
         {
             // A profile whose code or uid is shorter than 5 characters, or that has no name, is
             // refused before anything is sent.
-            if (pp.kod.Length < 5 || pp.uid.Length < 5 || pp.nazwa.Length < 1)
+            if (pp.Code.Length < 5 || pp.Uid.Length < 5 || pp.Name.Length < 1)
             {
                 ModernDialog.ShowMessage(Languages.Lang.msg_zlyProfil2, Languages.Lang.msg_errLogin, MessageBoxButton.OK);
                 return;
@@ -276,13 +277,13 @@ namespace mideLio.Pages
         private void zaloguj(string pass)
         {
             trescUkryj();
-            string cA = App.czyAntywirus ? "1" : "0";
+            string cA = MainApp.czyAntywirus ? "1" : "0";
             // The payload is the hash, a fixed version string and an antivirus flag, joined by
             // '|'.
             string dp = pass + "|1.1.3.2|" + cA;
             // A false return means the request was never sent, so the callback will not run and
             // the page has to be shown again here.
-            if (!App.zapytajAS(pp, 12, dp, czyZalogowanyAS_Odp))
+            if (!MainApp.SendSignedRequest(pp, 12, dp, czyZalogowanyAS_Odp))
             {
                 ModernDialog.ShowMessage(Languages.Lang.msg_errCommunication, Languages.Lang.msg_err, MessageBoxButton.OK);
                 trescPokaz();
@@ -319,7 +320,7 @@ namespace mideLio.Pages
                     {
                         // Once the user agrees, the profile is deleted and the list is rebuilt,
                         // which can move to the start page if no profiles are left.
-                        tools.prof_usun(pp.uid);
+                        tools.prof_usun(pp.Uid);
                         initOkna();
                         trescPokaz();
                         System.Windows.Input.Keyboard.Focus(tbP1);
@@ -347,12 +348,12 @@ namespace mideLio.Pages
 
                 // Session and profile state are stored before the reply is parsed, so a malformed
                 // reply still ends logged in.
-                App.m_sesja = completeEvent._s2;
-                App.m_pp.kopiuj(pp);
-                App.m_lastProfUid = pp.uid;
-                App.m_lastShift = pr_Shift;
-                pp.czysc();
-                App.czyZalogowany = true;
+                MainApp.m_sesja = completeEvent._s2;
+                MainApp.CurrentProfile.CopyFrom(pp);
+                MainApp.m_lastProfUid = pp.Uid;
+                MainApp.m_lastShift = pr_Shift;
+                pp.Clear();
+                MainApp.czyZalogowany = true;
             
                 try 
                 {
@@ -360,13 +361,13 @@ namespace mideLio.Pages
                     // an optional version, separated by '#'. The catch keeps whatever fields were
                     // read before an index ran out.
                     ent = (completeEvent._opis).Split('#');
-                    App.m_pp.zaladujListeCertow(ent[0]);
-                    App.m_pp.tKlient = ent[2];
+                    MainApp.CurrentProfile.zaladujListeCertow(ent[0]);
+                    MainApp.CurrentProfile.tKlient = ent[2];
                     kL = ent[1];
                     opisLog = ent[3];
                     if (ent.Count() > 4)
                     {
-                        App.wersjaNOE = int.TryParse(ent[4],out an) ? an : 0;
+                        MainApp.wersjaNOE = int.TryParse(ent[4],out an) ? an : 0;
                     }
                 }
                 catch { }
@@ -380,7 +381,7 @@ namespace mideLio.Pages
                     jednostki = Tools.entry(2, completeEvent._odp, '|');
                     if (jednostki.Length > 0)
                     {
-                        App.m_pp.tListaJednostek = jednostki.TrimEnd('#');
+                        MainApp.CurrentProfile.tListaJednostek = jednostki.TrimEnd('#');
 
                         opisLog = Tools.entry(1, completeEvent._odp, '|');
 
@@ -396,7 +397,7 @@ namespace mideLio.Pages
                                     int indeks = Convert.ToInt32(enKom[0]);
                                     // Each account is "index,a,b"; entries whose index is zero or
                                     // less, or that fail to parse, are skipped.
-                                    if (indeks > 0) App.m_pp.tListaRach.Add(new Rachunek(indeks, enKom[1], enKom[2]));
+                                    if (indeks > 0) MainApp.CurrentProfile.tListaRach.Add(new Rachunek(indeks, enKom[1], enKom[2]));
                                 }
                                 catch { }
                             }
@@ -408,7 +409,7 @@ namespace mideLio.Pages
                         opisLog = completeEvent._odp;
                     }
                          
-                        if (App.m_pp.tListaJednostek == "")
+                        if (MainApp.CurrentProfile.tListaJednostek == "")
                         {
                             // Without a unit list, the unit whose first field equals the key from
                             // _opis is chosen.
@@ -417,14 +418,14 @@ namespace mideLio.Pages
                             {
                                 try { 
                                     string[] enKom = jedn_x.Split(',');
-                                    if (enKom[0] == kL) App.m_pp.tJednostka = enKom[1];
+                                    if (enKom[0] == kL) MainApp.CurrentProfile.Unit = enKom[1];
                                 }
                                 catch { }
                             }
                         }
                         else
                         {
-                            ent = App.m_pp.tListaJednostek.Split('#');
+                            ent = MainApp.CurrentProfile.tListaJednostek.Split('#');
                             foreach(string jedn_x in ent)
                             {
                                 try
@@ -432,18 +433,18 @@ namespace mideLio.Pages
                                     string[] enKom = jedn_x.Split(',');
                                     // The unit whose third field is "1" is chosen; if several are,
                                     // the last one wins.
-                                    if (enKom[2] == "1") App.m_pp.tJednostka = enKom[1];
+                                    if (enKom[2] == "1") MainApp.CurrentProfile.Unit = enKom[1];
                                 }
                                 catch { }
                             }
-                            if (App.m_pp.tJednostka == "")
+                            if (MainApp.CurrentProfile.Unit == "")
                             {
                                 try
                                 {
                                     // This split is on ',' across the whole list, so field 1 is
                                     // the name of the first unit.
-                                    string[] enKom = App.m_pp.tListaJednostek.Split(',');
-                                    App.m_pp.tJednostka = enKom[1];
+                                    string[] enKom = MainApp.CurrentProfile.tListaJednostek.Split(',');
+                                    MainApp.CurrentProfile.Unit = enKom[1];
                                 }
                                 catch { }
                             }
@@ -457,7 +458,7 @@ namespace mideLio.Pages
                 Application.Current.MainWindow.Close();
                 nd.Show();
                 Application.Current.MainWindow = nd;
-                LogPracy.zapiszOk(App.m_pp.nazwa + " zalogowany poprawnie");
+                LogPracy.zapiszOk(MainApp.CurrentProfile.Name + " zalogowany poprawnie");
             }
             catch (Exception ex)
             {

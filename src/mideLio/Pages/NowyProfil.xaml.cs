@@ -5,10 +5,10 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Navigation;
 using mideLio.Languages;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
+using App;
 
 
 
@@ -61,12 +61,12 @@ namespace mideLio.Pages
             uidTmp = Guid.NewGuid().ToString().Substring(0, 13).Trim();
             // Both server calls and the signature in step 2 use this same string, so it must not
             // change between step 1 and step 2.
-            udiduid = App.m_udid+":"+uidTmp;
+            udiduid = MainApp.m_udid+":"+uidTmp;
         }
 
         void btn_Dalej_Click(object sender, RoutedEventArgs e)
         {
-            App.m_pp.czysc();
+            MainApp.CurrentProfile.Clear();
             paruj();
         }
 
@@ -75,7 +75,7 @@ namespace mideLio.Pages
             string blad_tresc = "";
             // The checks run in this order and only the first failing one is reported. They repeat
             // on step 2, but the fields cannot change by then because they are disabled.
-            if (App.m_udid.Length < 10) blad_tresc = Lang.msg_zlyIdentyfikatorUrzadzenia;                
+            if (MainApp.m_udid.Length < 10) blad_tresc = Lang.msg_zlyIdentyfikatorUrzadzenia;                
             else if (tbKod.Text.Length < 5) blad_tresc = Lang.msg_zlyKod;
             else if (tbP1.Password.Length < 4) blad_tresc = Lang.msg_noPassword;
             else if (tbP1.Password != tbP2.Password) blad_tresc = Lang.msg_zlyPass;
@@ -130,9 +130,9 @@ namespace mideLio.Pages
                 // nazwa is "opis:czyOK" from step 2, so the stored string has four colon-separated
                 // parts: code, suffix, opis and czyOK.
                 Profil p = new Profil(tbKod.Text + ":" + uidTmp + ":" + nazwa);
-                App.m_cfg.profile.Add(p);
+                MainApp.Config.profile.Add(p);
                 tools.cfg_zapisz();
-                LogPracy.zapiszOk("profil " + p.nazwa + " " + p.opis + " dodany");
+                LogPracy.zapiszOk("profil " + p.Name + " " + p.Description + " dodany");
 
                 FirstFloor.ModernUI.Windows.Controls.BBCodeBlock bBCodeBlock = new FirstFloor.ModernUI.Windows.Controls.BBCodeBlock();
                 try
@@ -158,8 +158,8 @@ namespace mideLio.Pages
             CYLETOR.CYLETOR_PPSoapClient prosClnt;
             try
             {
-                prosClnt = new CYLETOR.CYLETOR_PPSoapClient(App.binding, App.m_adres);
-                prosClnt.ClientCredentials.ClientCertificate.Certificate = App.cyletorAppCert;
+                prosClnt = new CYLETOR.CYLETOR_PPSoapClient(MainApp.binding, MainApp.m_adres);
+                prosClnt.ClientCredentials.ClientCertificate.Certificate = MainApp.cyletorAppCert;
 
 
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
@@ -203,20 +203,20 @@ namespace mideLio.Pages
 
             // The list from step 1 is loaded here, just before the user picks a certificate. A
             // null choice means the user cancelled or no certificate was available.
-            App.m_pp.zaladujListeCertow(lista);
-            CertBankowy c = tools.wybierzCert(App.m_pp.tListaCertow);
+            MainApp.CurrentProfile.zaladujListeCertow(lista);
+            CertBankowy c = tools.wybierzCert(MainApp.CurrentProfile.tListaCertow);
             if (c == null) throw new InvalidOperationException(Lang.msg_noCert);
 
             // The signed data is the device id joined with the suffix, the same value that
             // identifies the device in both calls.
             podpis_cyfrowy = tools.podpisz(c, udiduid);
-            App.m_pp.tCertOK.czysc();
+            MainApp.CurrentProfile.tCertOK.czysc();
             
             if (podpis_cyfrowy == "") throw new InvalidOperationException("brak podpisu cyfrowego");
 
             payload = c.snNoe;
 
-            App.m_pp.czysc();
+            MainApp.CurrentProfile.Clear();
 
             System.Security.Cryptography.SHA512 algorithm = System.Security.Cryptography.SHA512.Create();
             // The server receives only a SHA-512 hash of the password. Its 64 bytes encode to an
@@ -229,8 +229,8 @@ namespace mideLio.Pages
             CYLETOR.CYLETOR_PPSoapClient prosClnt;
             try
             {
-                prosClnt = new CYLETOR.CYLETOR_PPSoapClient(App.binding,App.m_adres);
-                prosClnt.ClientCredentials.ClientCertificate.Certificate = App.cyletorAppCert;
+                prosClnt = new CYLETOR.CYLETOR_PPSoapClient(MainApp.binding,MainApp.m_adres);
+                prosClnt.ClientCredentials.ClientCertificate.Certificate = MainApp.cyletorAppCert;
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
                 System.Net.ServicePointManager.ServerCertificateValidationCallback =

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using App;
 
 namespace mideLio.Pages
 {
@@ -33,7 +34,7 @@ namespace mideLio.Pages
 
 		private void ZamknijToOkno()
 		{
-			App.IdleReset();
+			MainApp.ResetIdleTimer();
 
 			Window w = Window.GetWindow(this);
 			w.Close();
@@ -46,9 +47,9 @@ namespace mideLio.Pages
 		// wczytaj dane przelewu a żądanego z App.m_przelew
 		private void zaladujDane()
 		{
-			App.IdleReset();
+			MainApp.ResetIdleTimer();
 
-			pp.kopiujZ(App.m_przelew);
+			pp.kopiujZ(MainApp.m_przelew);
 
 			tbRachNadawcy.Text = Tools.dodajSpacje(pp.rachNadawcy);
 			tbNadawca.Text = pp.nadawca1 + "\r\n" + pp.nadawca2 + "\r\n" + pp.nadawca3 + "\r\n" + pp.nadawca4;

@@ -9,14 +9,13 @@ using System.Windows;
 using System.Windows.Data;
 using FirstFloor.ModernUI.Windows.Controls;
 using System.Windows.Controls;
-using FirstFloor.ModernUI.Presentation;
-using FirstFloor.ModernUI.Windows.Media;
 
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Permissions;
 using Microsoft.Win32;
 using System.Windows.Media.Effects;
 using mideLio.Languages;
+using App;
 
 
 
@@ -56,7 +55,7 @@ namespace mideLio.Pages {
         public Przelewy() {
             LogPracy.zapiszOk("op1");
             InitializeComponent();
-            tbNaglowek.Text = App.m_pp.tKlient + "  |  " + App.m_pp.tJednostka;
+            tbNaglowek.Text = MainApp.CurrentProfile.tKlient + "  |  " + MainApp.CurrentProfile.Unit;
             tools = new Tools();
             CmbContentJednostki = new ObservableCollection<KeyValuePair<int, string>>();
             CmbContentRachunki = new ObservableCollection<KeyValuePair<string, string>>();
@@ -118,7 +117,7 @@ namespace mideLio.Pages {
 
         #region Przydatne funkcje
         private void trescPokaz() {
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             prog1.Visibility = Visibility.Collapsed;
             spWszystko.Visibility = Visibility.Visible;
             spButtony.Visibility = Visibility.Visible;
@@ -155,12 +154,12 @@ namespace mideLio.Pages {
                 CmbContentJednostki.Clear();
                 // Key 0 means no unit filter; filtrujRachunki treats mod 0 as every account.
                 CmbContentJednostki.Add(new KeyValuePair<int, string>(0, "--- Wszystkie jednostki ---"));
-                if(App.m_pp.tListaJednostek.Length > 0) {
+                if(MainApp.CurrentProfile.tListaJednostek.Length > 0) {
                     czyBezJednostek = false;
                     try {
                         // Units arrive as "id,name" entries separated by '#'; malformed entries
                         // are skipped silently.
-                        string[] linie = App.m_pp.tListaJednostek.Split('#');
+                        string[] linie = MainApp.CurrentProfile.tListaJednostek.Split('#');
                         foreach(string linia in linie) {
                             try {
                                 string[] r = linia.Split(',');
@@ -221,7 +220,7 @@ namespace mideLio.Pages {
             CmbContentRachunki.Clear();
             CmbContentRachunki.Add(new KeyValuePair<string, string>("all", "--- Wszystkie rachunki ---"));
             try {
-                foreach(Rachunek r in App.m_pp.tListaRach) {
+                foreach(Rachunek r in MainApp.CurrentProfile.tListaRach) {
                     // An account belongs to a unit when its modulo equals the unit id.
                     if(mod == 0 || r.modulo == mod) {
                         tmpListaRach.Add(r.iban);
@@ -243,13 +242,13 @@ namespace mideLio.Pages {
         /// </summary>
         private bool pobierzPrzelewyAS() {
             try {
-                if(App.m_zaznaczonaGrupa.id == 0) return false;
+                if(MainApp.m_zaznaczonaGrupa.id == 0) return false;
                 trescUkryj();
                 // Old orders are dropped before the request so they cannot be signed while the
                 // reload is pending.
                 prCollection.Clear();
                 cbWsio.IsChecked = false;
-                if(!App.czyZalogowany) {
+                if(!MainApp.czyZalogowany) {
                     ModernDialog.ShowMessage(
                         Lang.msg_wymaganeLogowanie,
                         Lang.msg_err,
@@ -260,11 +259,11 @@ namespace mideLio.Pages {
                 // While set, account changes do not reveal the list; the response handler shows it
                 // instead.
                 czyPobieranie = true;
-                string k = App.m_pp.pokNiezaakceptowane ? "1" : "0";
+                string k = MainApp.CurrentProfile.pokNiezaakceptowane ? "1" : "0";
                 // Request body is "groupId|flag", e.g. "15|1" when unaccepted orders are to be
                 // included.
-                string idg = App.m_zaznaczonaGrupa.id.ToString() + "|" + k;
-                if(!App.zapytajAS(21, idg, pobierzPrzelewyAS_Odp)) {
+                string idg = MainApp.m_zaznaczonaGrupa.id.ToString() + "|" + k;
+                if(!MainApp.SendProfileRequest(21, idg, pobierzPrzelewyAS_Odp)) {
                     ModernDialog.ShowMessage(
                                  Lang.msg_errCommunication,
                                  Lang.msg_err,
@@ -301,7 +300,7 @@ namespace mideLio.Pages {
                                       MessageBoxButton.OK
                                      );
                     LogPracy.zapiszError("p0 " + completeEvent.Error.Message);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -311,7 +310,7 @@ namespace mideLio.Pages {
                                       MessageBoxButton.OK
                                      );
                     LogPracy.zapiszError("p1 " + Lang.msg_errSession+", "+completeEvent._opis);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
                 if(completeEvent._wyn != 1) {
@@ -321,7 +320,7 @@ namespace mideLio.Pages {
                             MessageBoxButton.OK
                          );
                     LogPracy.zapiszError("p2 " + completeEvent._wyn.ToString() + ", " + completeEvent._opis);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -333,19 +332,19 @@ namespace mideLio.Pages {
                                         MessageBoxButton.OK
                                        );
                     LogPracy.zapiszError("p brak danych");
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
        
                 if(string.IsNullOrWhiteSpace(completeEvent._s2)) {
                     LogPracy.zapiszError("p brak sesji");
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
                 // Each reply carries the session token to use for the next request.
-                App.m_sesja = completeEvent._s2;
+                MainApp.m_sesja = completeEvent._s2;
                 if(string.IsNullOrWhiteSpace(completeEvent._odp))
-                    LogPracy.zapiszError("lista przelewów jest pusta, grupa: " + App.m_zaznaczonaGrupa.ToString());
+                    LogPracy.zapiszError("lista przelewów jest pusta, grupa: " + MainApp.m_zaznaczonaGrupa.ToString());
                 else {
                     LogPracy.zapiszDebug("-->" + completeEvent._odp + "<--");
                     string lista = completeEvent._odp;
@@ -375,11 +374,11 @@ namespace mideLio.Pages {
                             }
                             // Group id -1 stands for orders outside any group; a closed group is
                             // titled as a package.
-                            if(App.m_zaznaczonaGrupa.id == -1) tbTytulListy.Text = Lang.msg_listaPrzelewowNiezgrupowanych;
+                            if(MainApp.m_zaznaczonaGrupa.id == -1) tbTytulListy.Text = Lang.msg_listaPrzelewowNiezgrupowanych;
                             else {
-                                if(!App.m_zaznaczonaGrupa.zamknieta) tbTytulListy.Text = Lang.msg_listaPrzelewowGrupa + " ";
+                                if(!MainApp.m_zaznaczonaGrupa.zamknieta) tbTytulListy.Text = Lang.msg_listaPrzelewowGrupa + " ";
                                 else tbTytulListy.Text = Lang.msg_listaPrzelewowPaczka + " ";
-                                tbTytulListy.Text += App.m_zaznaczonaGrupa.opis;
+                                tbTytulListy.Text += MainApp.m_zaznaczonaGrupa.opis;
                             }
 
                         }
@@ -387,7 +386,7 @@ namespace mideLio.Pages {
                     catch(Exception e) {
                         LogPracy.zapiszError("p4 " + e.Message); 
                     }
-                    if(prCollection.Count == 0) LogPracy.zapiszError("lista wynikowa przelewów jest pusta, grupa: " + App.m_zaznaczonaGrupa.ToString());
+                    if(prCollection.Count == 0) LogPracy.zapiszError("lista wynikowa przelewów jest pusta, grupa: " + MainApp.m_zaznaczonaGrupa.ToString());
                 }
             }
             catch(Exception e) {
@@ -411,7 +410,7 @@ namespace mideLio.Pages {
         private void btn_szczegoly_Click(object sender, System.Windows.RoutedEventArgs e) {
             // The details window reads the order from App.m_przelew, so it is set before the
             // window opens.
-            App.m_przelew = ((sender as Button).DataContext as Przelew);
+            MainApp.m_przelew = ((sender as Button).DataContext as Przelew);
             OknoPrzelewu okno = new OknoPrzelewu();
             Window owner = Window.GetWindow(this);
             okno.Owner = owner;
@@ -458,7 +457,7 @@ namespace mideLio.Pages {
             string lista = "";
             string sesja = "";
             string podpis = "";
-            if(App.m_pp.tListaCertow.Count() == 0) {
+            if(MainApp.CurrentProfile.tListaCertow.Count() == 0) {
                 ModernDialog.ShowMessage(
                     "Operator nie ma przypisanych żadnych certyfikatów.",
                     Lang.msg_errSign,
@@ -466,7 +465,7 @@ namespace mideLio.Pages {
                     );
                 return false;
             }
-            CertBankowy wybrany = tools.wybierzCert(App.m_pp.tListaCertow);
+            CertBankowy wybrany = tools.wybierzCert(MainApp.CurrentProfile.tListaCertow);
             if(wybrany == null) {
                 ModernDialog.ShowMessage(
                     Lang.msg_noCert,
@@ -485,7 +484,7 @@ namespace mideLio.Pages {
                     // Request body is "ids#certSerial#signature", e.g. "12,15#snNoe#...", where
                     // ids are the comma-joined order ids.
                     string p21 = p_id_lista + "#" + wybrany.snNoe + "#" + podpis;
-                    if(App.zapytaj(22, p21, out lista, out sesja)) {
+                    if(MainApp.SubmitSignature(22, p21, out lista, out sesja)) {
                         if(sesja == "ok") {
                             ModernDialog.ShowMessage(Lang.msg_przelewOk,
                                 "OK",

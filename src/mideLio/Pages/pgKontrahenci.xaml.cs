@@ -6,6 +6,7 @@ using FirstFloor.ModernUI.Windows.Controls;
 using System.Collections.ObjectModel;
 using mideLio.Languages;
 using FirstFloor.ModernUI.Windows;
+using App;
 
 namespace mideLio.Pages
 {
@@ -47,14 +48,14 @@ namespace mideLio.Pages
         public pgKontrahenci()
         {
             InitializeComponent();
-            tbNaglowek.Text = App.m_pp.tKlient + "  |  " + App.m_pp.tJednostka;
+            tbNaglowek.Text = MainApp.CurrentProfile.tKlient + "  |  " + MainApp.CurrentProfile.Unit;
             DGgrupy.DataContext = grCollection;
         }
 
         private void trescPokaz()
         {
             // Showing results counts as activity, so the idle timer restarts.
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             prog1.Visibility = Visibility.Collapsed;
             spWszystko.Visibility = Visibility.Visible;
 
@@ -106,14 +107,14 @@ namespace mideLio.Pages
                 trescUkryj();
                 grCollection.Clear();
 
-                if (!App.czyZalogowany)
+                if (!MainApp.czyZalogowany)
                 {
                     ModernDialog.ShowMessage(Lang.msg_wymaganeLogowanie, Lang.msg_err, MessageBoxButton.OK);
                     return false;
                 }
 
-                if (!App.zapytajAS(25, "",
-                    new App.DelegateczyJestZlecenieAS_Odp(pobierzGrupyKontrahAS_Odp)))
+                if (!MainApp.SendProfileRequest(25, "",
+                    new MainApp.ProfileCompletedHandler(pobierzGrupyKontrahAS_Odp)))
                 {
                     ModernDialog.ShowMessage(Lang.msg_errCommunication + "", Lang.msg_err, MessageBoxButton.OK);
                     LogPracy.zapiszError("kg bład komunikacji ");
@@ -150,7 +151,7 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage(Lang.msg_errCommunication, Lang.msg_errConnection, MessageBoxButton.OK);
                     LogPracy.zapiszError("kg0 " + completeEvent.Error.Message);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -158,7 +159,7 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage("błąd sesji, " + completeEvent._opis, Lang.msg_errConnection, MessageBoxButton.OK);
                     LogPracy.zapiszError("kg1 " + Lang.msg_errSession + ", " + completeEvent._opis);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -166,7 +167,7 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage(completeEvent._wyn.ToString() + ", " + completeEvent._opis, Lang.msg_errConnection, MessageBoxButton.OK);
                     LogPracy.zapiszError("kg2 " + completeEvent._wyn.ToString() + ", " + completeEvent._opis);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -174,19 +175,19 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage("brak danych", Lang.msg_err, MessageBoxButton.OK);
                     LogPracy.zapiszError("kg brak danych");
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(completeEvent._s2))
                 {
                     LogPracy.zapiszError("kg brak sesji");
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
                 //odśwież sesję
-                App.m_sesja = completeEvent._s2;
+                MainApp.m_sesja = completeEvent._s2;
                 // The session token is taken from every accepted answer before the body is read,
                 // even when the body turns out to be empty.
                 if (string.IsNullOrWhiteSpace(completeEvent._odp))
@@ -249,7 +250,7 @@ namespace mideLio.Pages
 
                 // pgKontrahenciGrupa reads the chosen group from this shared object when it is
                 // built, so the copy has to be made before navigating.
-                App.m_zaznaczonaGrupaKontrah.kopiujZ(grCzynnosci);
+                MainApp.m_zaznaczonaGrupaKontrah.kopiujZ(grCzynnosci);
 
                 BBCodeBlock lnkDalej = new BBCodeBlock();
                 try

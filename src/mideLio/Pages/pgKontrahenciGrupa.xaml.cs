@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.Security.Cryptography.X509Certificates;
 using mideLio.Languages;
 using FirstFloor.ModernUI.Windows;
+using App;
 
 namespace mideLio.Pages
 {
@@ -56,9 +57,9 @@ namespace mideLio.Pages
         {
             InitializeComponent();
 
-            tbNaglowek.Text = App.m_pp.tKlient + "  |  " + App.m_pp.tJednostka;
+            tbNaglowek.Text = MainApp.CurrentProfile.tKlient + "  |  " + MainApp.CurrentProfile.Unit;
             // Taken from the group chosen on the list page before navigating here.
-            tbNazwaGrupy.Text = App.m_zaznaczonaGrupaKontrah.nazwa;
+            tbNazwaGrupy.Text = MainApp.m_zaznaczonaGrupaKontrah.nazwa;
             tools = new Tools();
 
             prCollection = new ObservableCollection<Kontrahent>();
@@ -90,15 +91,15 @@ namespace mideLio.Pages
                 prCollection.Clear();
                 cbWsio.IsChecked = false;
 
-                if (!App.czyZalogowany)
+                if (!MainApp.czyZalogowany)
                 {
                     ModernDialog.ShowMessage(Lang.msg_wymaganeLogowanie, Lang.msg_err, MessageBoxButton.OK);
                     return false;
                 }
 
-                string param = App.m_zaznaczonaGrupaKontrah.id.ToString();
-                if (!App.zapytajAS(26, param,
-                    new App.DelegateczyJestZlecenieAS_Odp(pobierzKontrahAS_Odp)))
+                string param = MainApp.m_zaznaczonaGrupaKontrah.id.ToString();
+                if (!MainApp.SendProfileRequest(26, param,
+                    new MainApp.ProfileCompletedHandler(pobierzKontrahAS_Odp)))
                 {
                     ModernDialog.ShowMessage(Lang.msg_errCommunication + "", Lang.msg_err, MessageBoxButton.OK);
                     LogPracy.zapiszError("ko bład komunikacji ");
@@ -131,7 +132,7 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage(Lang.msg_errCommunication, Lang.msg_errConnection, MessageBoxButton.OK);
                     LogPracy.zapiszError("ko0 " + completeEvent.Error.Message);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -139,7 +140,7 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage("błąd sesji, " + completeEvent._opis, Lang.msg_errConnection, MessageBoxButton.OK);
                     LogPracy.zapiszError("ko1 " + Lang.msg_errSession + ", " + completeEvent._opis);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -147,7 +148,7 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage(completeEvent._wyn.ToString() + ", " + completeEvent._opis, Lang.msg_errConnection, MessageBoxButton.OK);
                     LogPracy.zapiszError("ko2 " + completeEvent._wyn.ToString() + ", " + completeEvent._opis);
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
@@ -155,19 +156,19 @@ namespace mideLio.Pages
                 {
                     ModernDialog.ShowMessage("brak danych", Lang.msg_err, MessageBoxButton.OK);
                     LogPracy.zapiszError("ko brak danych");
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
                 if (string.IsNullOrWhiteSpace(completeEvent._s2))
                 {
                     LogPracy.zapiszError("ko brak sesji");
-                    App.wyloguj();
+                    MainApp.Logout(false);
                     return;
                 }
 
                 //odśwież sesję
-                App.m_sesja = completeEvent._s2;
+                MainApp.m_sesja = completeEvent._s2;
                 if (string.IsNullOrWhiteSpace(completeEvent._odp))
                 {
                     LogPracy.zapiszError("lista grup kontrahentów jest pusta");
@@ -301,14 +302,14 @@ namespace mideLio.Pages
             string podpis = "";
 
             // PROŚBA O CERTYFIKAT
-            if (App.m_pp.tListaCertow.Count() == 0)
+            if (MainApp.CurrentProfile.tListaCertow.Count() == 0)
             {
                 ModernDialog.ShowMessage("Operator nie ma przypisanych żadnych certyfikatów.", Lang.msg_errSign, MessageBoxButton.OK);
                 return false;
             }
 
             // wybierz ceryfikat
-            CertBankowy cb = tools.wybierzCert(App.m_pp.tListaCertow);
+            CertBankowy cb = tools.wybierzCert(MainApp.CurrentProfile.tListaCertow);
 
             if (cb == null)
             {
@@ -327,7 +328,7 @@ namespace mideLio.Pages
                 {
                     //WEB POST --autoryzuj kontrahent
                     string param = p_id_lista + "#" + cb.snNoe + "#" + podpis;
-                    if (App.zapytaj(27, param, out wyn, out opis))
+                    if (MainApp.SubmitSignature(27, param, out wyn, out opis))
                     {
                         if (opis == "ok")
                         {
@@ -376,14 +377,14 @@ namespace mideLio.Pages
 
         private void trescPokaz()
         {
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             prog1.Visibility = Visibility.Collapsed;
             spWszystko.Visibility = Visibility.Visible;
             // The header buttons are visible again only once loading has finished; trescUkryj
             // hides them during a request.
             spButtony.Visibility = Visibility.Visible;
 
-            tbNazwaGrupy.Text = App.m_zaznaczonaGrupaKontrah.nazwa;
+            tbNazwaGrupy.Text = MainApp.m_zaznaczonaGrupaKontrah.nazwa;
 
             // Either the grid or the "none" text is shown. Both sit in the same grid row.
             if (pCollection.IsEmpty)

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using App;
 
 namespace mideLio.Pages
 {
@@ -25,7 +26,7 @@ namespace mideLio.Pages
         {
             // The idle timer is reset before the window closes, so confirming the code counts as
             // user activity.
-            App.IdleReset();
+            MainApp.ResetIdleTimer();
             Window win_this = Window.GetWindow(this);
             win_this.Close();
         }
