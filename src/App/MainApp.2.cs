@@ -53,12 +53,12 @@ namespace App
             {
                 // SingleOrDefault throws if two windows of one type are open; the empty catch
                 // swallows that and skips the rest of the closing.
-                Window d = Current.Windows.OfType<GroupWindow>().SingleOrDefault();
+                Window d = Current.Windows.OfType<OknoPrzelewu>().SingleOrDefault();
                 if (d != null)
                 {
                     d.Close();
                 }
-                d = Current.Windows.OfType<CodeDialog>().SingleOrDefault();
+                d = Current.Windows.OfType<OknoKodu>().SingleOrDefault();
                 if (d != null)
                 {
                     d.Close();
@@ -74,7 +74,6 @@ namespace App
 
             CurrentAction = "";
             czyZalogowany = false;
-            // Throws if m_zaznaczonaGrupa was never assigned, and nothing here catches it.
             m_zaznaczonaGrupa.czysc();
             m_sesja = "";
 

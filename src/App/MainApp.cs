@@ -51,8 +51,8 @@ namespace App
         static public bool czyAntywirus = false;
         static public bool czyTimeout = false;
 
-        static public GrupaPrzelewow m_zaznaczonaGrupa;
-        static public GrupaKontrah m_zaznaczonaGrupaKontrah;
+        static public GrupaPrzelewow m_zaznaczonaGrupa = new GrupaPrzelewow();
+        static public GrupaKontrah m_zaznaczonaGrupaKontrah = new GrupaKontrah();
         static public string Language;
 
         public static string m_lastProfUid;

@@ -102,7 +102,7 @@ new System.Collections.Generic.Dictionary<string, string>();
                 {
                     // The BBCodeBlock is created only to use its LinkNavigator, which navigates
                     // the frame that holds this page.
-                    wiadomoscBBCode.LinkNavigator.Navigate(new System.Uri("/W/", System.UriKind.Relative), this, FrameTarget.TargetFrame);
+                    wiadomoscBBCode.LinkNavigator.Navigate(new System.Uri("/Pages/Przelewy.xaml", System.UriKind.Relative), this, FrameTarget.TargetFrame);
                 }
                 catch (Exception ex)
                 {
@@ -123,7 +123,7 @@ new System.Collections.Generic.Dictionary<string, string>();
 
                 try
                 {
-                    wiadomoscBBCode.LinkNavigator.Navigate(new System.Uri("/W/", System.UriKind.Relative), this, FrameTarget.TargetFrame);
+                    wiadomoscBBCode.LinkNavigator.Navigate(new System.Uri("/Pages/pgKontrahenci.xaml", System.UriKind.Relative), this, FrameTarget.TargetFrame);
                 }
                 catch (Exception ex)
                 {
@@ -550,7 +550,7 @@ new System.Collections.Generic.Dictionary<string, string>();
         /// </summary>
         private void ZakodujMySubject_mideLio(string m_showMySubject)
         {
-            bool? wynik = new CodeDialog(m_showMySubject).ShowDialog();
+            bool? wynik = new OknoKodu(m_showMySubject).ShowDialog();
         }
     }
 }

@@ -60,6 +60,7 @@ namespace App
             {
                 //konfiguracja
                 Config = new mideLio.mideLioCfg();
+                new mideLio.Tools().cfg_wczytaj();
                 Config.Version = IntConstants.Get(124);
                 bool jest = m_crypto.CheckProvider();
             }
