@@ -31,7 +31,7 @@ new System.Collections.Generic.Dictionary<string, string>();
         private string error_O = "";
         /// <summary>
         /// Second part of the Msg element. It is the data that WyslijDoPodpisania_mideLio signs and
-        /// that CodeDialog is opened with.
+        /// that OknoKodu is opened with.
         /// </summary>
         private string m_showMySubject = "";
         /// <summary>
