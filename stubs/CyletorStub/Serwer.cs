@@ -12,7 +12,7 @@ using System.Xml;
 
 namespace CyletorStub
 {
-    public sealed class Serwer : IDisposable
+    public sealed class Serwer
     {
         public const string SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
         public const string UslugaNs = "CYLETOR_PP";
@@ -29,8 +29,6 @@ namespace CyletorStub
         {
             this.bank = bank;
         }
-
-        public Bank Bank { get { return bank; } }
 
         public string Adres { get; private set; }
 
@@ -51,11 +49,6 @@ namespace CyletorStub
             listener.Close();
             watek.Join(5000);
             listener = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         void Petla()
@@ -80,9 +73,8 @@ namespace CyletorStub
                     Wyslij(ctx, 500, Blad("Client", "Nieobsługiwana akcja: " + akcja));
                     return;
                 }
-                XmlDocument zadanie = new XmlDocument { XmlResolver = null };
-                using (XmlReader r = XmlReader.Create(ctx.Request.InputStream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }))
-                    zadanie.Load(r);
+                XmlDocument zadanie = new XmlDocument();
+                zadanie.Load(ctx.Request.InputStream);
                 XmlNamespaceManager ns = new XmlNamespaceManager(zadanie.NameTable);
                 ns.AddNamespace("s", SoapNs);
                 ns.AddNamespace("c", UslugaNs);
