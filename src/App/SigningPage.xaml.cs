@@ -278,8 +278,8 @@ namespace App
             int rc;
             string status = "", syserr = "", fullcert = "", wynik = "", podpis = "", klucz = "";
 
-            // tKod is set on the shared current profile before the certificate lookup, so it stays
-            // set even when this method throws.
+            // The certificate list of the shared current profile is loaded from pkod with
+            // zaladujListeCertow before the certificate lookup.
             MainApp.CurrentProfile.zaladujListeCertow(pkod);
             CertBankowy cert = m_certF.wybierzCert(MainApp.CurrentProfile.tListaCertow);
             if (cert == null)

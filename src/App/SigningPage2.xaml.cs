@@ -498,8 +498,8 @@ new System.Collections.Generic.Dictionary<string, string>();
                 return false;
             }
 
-            // Podpisz also fills dane, which goes last in the request. An empty signature returns
-            // false without any message.
+            // dane, which goes last in the request, is the certificate's sn, set after podpisz. An
+            // empty signature returns false without any message.
             podpis = crypto.podpisz(certyfikat, m_showMySubject);
             dane = certyfikat.sn;
             if (podpis.Length > 0)

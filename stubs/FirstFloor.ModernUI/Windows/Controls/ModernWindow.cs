@@ -2,6 +2,7 @@
 // because the library is not served by NuGet. Only the members the project uses.
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Threading;
 using FirstFloor.ModernUI.Windows.Navigation;
 
@@ -47,7 +48,17 @@ namespace FirstFloor.ModernUI.Windows.Controls
                 oldPage.OnNavigatedFrom(new NavigationEventArgs { Source = source });
             }
 
-            object page = source == null ? null : Application.LoadComponent(source);
+            object page;
+            try
+            {
+                page = source == null ? null : Application.LoadComponent(source);
+            }
+            catch (Exception ex)
+            {
+                // A page that can't be loaded is shown as a text in its place; the program goes on.
+                Content = new TextBlock { Text = FirstFloor.ModernUI.Resources.NavigationFailed + ": " + ex.Message, Margin = new Thickness(8), TextWrapping = TextWrapping.Wrap };
+                return;
+            }
             Content = page;
 
             var newPage = page as IContent;
