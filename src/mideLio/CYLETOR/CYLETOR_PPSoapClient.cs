@@ -22,19 +22,6 @@ namespace mideLio.CYLETOR
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="CYLETOR_PP", Order=4)]
         public string data;
-        
-        public proxRequest()
-        {
-        }
-        
-        public proxRequest(string id, string code, string session, int op, string data)
-        {
-            this.id = id;
-            this.code = code;
-            this.session = session;
-            this.op = op;
-            this.data = data;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -58,24 +45,6 @@ namespace mideLio.CYLETOR
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="CYLETOR_PP", Order=4)]
         public string _s2;
-        
-        public proxResponse()
-        {
-        }
-        
-        public proxResponse(int proxResult, int _wyn, string _opis, string _odp, string _s2)
-        {
-            this.proxResult = proxResult;
-            this._wyn = _wyn;
-            this._opis = _opis;
-            this._odp = _odp;
-            this._s2 = _s2;
-        }
-    }
-    
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface CYLETOR_PPSoapChannel : mideLio.CYLETOR.CYLETOR_PPSoap, System.ServiceModel.IClientChannel
-    {
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
