@@ -61,6 +61,7 @@ namespace mideLio
         public bool parsuj(string wej)
         {
             bool czyOK = false;
+            bool liczbyOK = true;
             string[] czesci = wej.Split('#');
 
             int a = 0;
@@ -77,15 +78,14 @@ namespace mideLio
                 else
                     zamknieta = false;
 
-                // A TryParse failure only leaves czyOK false for now; it is set to true at the end
-                // anyway, so a bad id or count keeps its previous value.
+                // A bad id or count keeps its previous value and makes the result false.
                 if (!int.TryParse(czesci[2], out a))
-                    czyOK = false;
+                    liczbyOK = false;
                 else
                     id = a;
 
                 if (!int.TryParse(czesci[3], out a))
-                    czyOK = false;
+                    liczbyOK = false;
                 else
                     ileP_doPodpisu = a;                    
 
@@ -109,7 +109,7 @@ namespace mideLio
                 else
                     pewna = false;
 
-                czyOK = true;
+                czyOK = liczbyOK;
             }
             catch (Exception e)
             {

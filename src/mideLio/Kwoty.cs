@@ -19,7 +19,7 @@ namespace mideLio
         /// </summary>
         public override string  ToString()
         {
-            return String.Format("{0:### ### ##0.00} / {1:### ### ##0.00}", ile,razem).Trim();
+            return ile.ToString("### ### ##0.00").Trim() + " / " + razem.ToString("### ### ##0.00").Trim();
         }
     }
 }

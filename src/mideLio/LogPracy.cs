@@ -104,12 +104,14 @@ namespace mideLio
                     // Rebuilds src on every write so that entries after midnight go into the new
                     // day's file.
                     TworzKatalog();
-                    FileStream fs1 = new FileStream(src, FileMode.Append, FileAccess.Write);
-                    StreamWriter sw = new StreamWriter(fs1);
-                    sw.WriteLine(DateTime.Now.ToString() + prefix + message);
-                    sw.Flush();
-                    sw.Close();
-                    fs1.Close();
+                    using (FileStream fs1 = new FileStream(src, FileMode.Append, FileAccess.Write))
+                    using (StreamWriter sw = new StreamWriter(fs1))
+                    {
+                        sw.WriteLine(DateTime.Now.ToString() + prefix + message);
+                        sw.Flush();
+                        sw.Close();
+                        fs1.Close();
+                    }
                 }
                 catch (Exception)
                 {

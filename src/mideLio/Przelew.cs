@@ -205,8 +205,9 @@ namespace mideLio
             }
             catch
             {
-                // A record too short for an index throws and lands here. wynik keeps its value,
-                // and the fields set before the throw stay.
+                // A record too short for an index throws and lands here. The result is false, so
+                // the string constructor clears the fields set before the throw.
+                wynik = false;
                 LogPracy.zapiszError("Błąd parsowania przelewu");
             }
             return wynik;

@@ -9,9 +9,8 @@ namespace mideLio.Tests
         [Fact]
         public void PrzelewKrotkiRekordZlaKwotaIBezAkceptacji()
         {
-            Przelew krotki = new Przelew();
-            Assert.True(krotki.parsuj("7#5111#1234"));      // too short: logged, caller keeps it
-            Assert.Equal(7, krotki.id);
+            Assert.False(new Przelew().parsuj("7#5111#1234"));
+            Assert.Equal(0, new Przelew("7#5111#1234").id); // too short: the record is cleared
 
             string[] pola = PrzelewTests.Rekord.Split('#');
             pola[8] = "12x4";

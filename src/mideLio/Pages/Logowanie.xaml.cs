@@ -321,6 +321,7 @@ namespace mideLio.Pages
                         // Once the user agrees, the profile is deleted and the list is rebuilt,
                         // which can move to the start page if no profiles are left.
                         tools.prof_usun(pp.Uid);
+                        pp.Clear();
                         initOkna();
                         trescPokaz();
                         System.Windows.Input.Keyboard.Focus(tbP1);

@@ -102,7 +102,7 @@ namespace mideLio.Pages
 
 				switch (tmp.ToUpper())
 				{
-					case "5111": typ = (wej.Substring(2) == "111") ? "sorbnet" : "przelew dowolny"; break;
+					case "5111": typ = (wej.Substring(4) == "111") ? "sorbnet" : "przelew dowolny"; break;
 					case "5112": typ = "ZUS"; break;
 					case "7111": typ = "przelew podatkowy"; break;
 					case "0121": typ = "polecenie zapłaty"; break;

@@ -254,6 +254,7 @@ namespace mideLio.Pages {
                         Lang.msg_err,
                         MessageBoxButton.OK
                    );
+                    trescPokaz();
                     return false;
                 }
                 // While set, account changes do not reveal the list; the response handler shows it
@@ -498,6 +499,10 @@ namespace mideLio.Pages {
                             else pobierzPrzelewyAS();
 
                         }
+                        else ModernDialog.ShowMessage(Lang.msg_przelewNieOk,
+                                Lang.msg_errSign,
+                                MessageBoxButton.OK
+                               );
                     }
                 }
                 catch(Exception e) {

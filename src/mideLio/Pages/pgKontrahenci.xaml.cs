@@ -110,6 +110,7 @@ namespace mideLio.Pages
                 if (!MainApp.czyZalogowany)
                 {
                     ModernDialog.ShowMessage(Lang.msg_wymaganeLogowanie, Lang.msg_err, MessageBoxButton.OK);
+                    trescPokaz();
                     return false;
                 }
 

@@ -94,6 +94,7 @@ namespace mideLio.Pages
                 if (!MainApp.czyZalogowany)
                 {
                     ModernDialog.ShowMessage(Lang.msg_wymaganeLogowanie, Lang.msg_err, MessageBoxButton.OK);
+                    trescPokaz();
                     return false;
                 }
 
@@ -347,6 +348,7 @@ namespace mideLio.Pages
                             }
                             else pobierzKontrahAS();
                         }
+                        else ModernDialog.ShowMessage(Lang.msg_operacjaNieudana, Lang.msg_errSign, MessageBoxButton.OK);
                     }
                 }
                 catch (Exception ex)
