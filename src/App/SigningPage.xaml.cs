@@ -150,7 +150,7 @@ namespace App
                 // 2000 and the next click fetches again.
                 m_stanLogowania = 1001;
                 StatusText.Visibility = Visibility.Visible;
-                CodeInput.IsEnabled = true;
+                CodeInput.IsEnabled = false;
                 PasswordInput.IsEnabled = true;
                 ConfirmPasswordInput.IsEnabled = true;
 

@@ -347,7 +347,7 @@ new System.Collections.Generic.Dictionary<string, string>();
                         if (!String.IsNullOrEmpty(listaInf))
                         {
                             // Drops a leading "&deg;" marker before the entries are split.
-                            if (listaInf.Substring(0, 5) == "&deg;") listaInf = listaInf.Substring(5);
+                            if (listaInf.StartsWith("&deg;")) listaInf = listaInf.Substring(5);
 
                             // Entries are separated by '|'. Only entries that Group.Wczytaj
                             // accepts become rows.
@@ -360,7 +360,7 @@ new System.Collections.Generic.Dictionary<string, string>();
                         }
 
                     }
-                    catch { }
+                    catch (Exception ex) { LogPracy.zapiszError("O:" + ex.Message); }
                 }
             }
             catch (Exception ex)

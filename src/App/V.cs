@@ -83,9 +83,6 @@ namespace App
                 binding.SendTimeout = new TimeSpan(0, 1, 0);
                 binding.ReceiveTimeout = new TimeSpan(0, 10, 0);
 
-                string bby = StringConstants.Get(1092);
-                cyletorAppCert = new X509Certificate2(File.ReadAllBytes(StringConstants.Get(1482).Substring(IntConstants.Get(192)) + StringConstants.Get(1638) + bby), StringConstants.Get(12056));
-
                 bool czyLog = false;
                 string gdzieLog = StringConstants.Get(12059);
                 try
@@ -96,10 +93,14 @@ namespace App
                 catch { }
                 mideLio.LogPracy.setEnv(gdzieLog, czyLog);
 
+                string bby = StringConstants.Get(1092);
+                cyletorAppCert = new X509Certificate2(File.ReadAllBytes(StringConstants.Get(1482).Substring(IntConstants.Get(192)) + StringConstants.Get(1638) + bby), StringConstants.Get(12056));
+
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex.Message);
+                mideLio.LogPracy.zapiszError("CYLETOR: " + ex.Message);
             }
 
             CurrentProfile = new mideLio.Profil();
