@@ -293,8 +293,8 @@ namespace mideLio.Pages
 
         /// <summary>
         /// Sends request 27 synchronously as "ids#snNoe#signature". Only a sent request whose
-        /// description is "ok" counts as success. Any other outcome, or a signature of 10
-        /// characters or fewer, ends without a message.
+        /// description is "ok" counts as success; any other reply or an error is shown. A
+        /// signature of 10 characters or fewer ends without a message.
         /// </summary>
         private bool autoryzujKontrahenta(string p_id_lista, string doPodpisu, bool czyWszystkiezGrupy)
         {
