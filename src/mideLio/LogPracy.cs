@@ -109,8 +109,6 @@ namespace mideLio
                     {
                         sw.WriteLine(DateTime.Now.ToString() + prefix + message);
                         sw.Flush();
-                        sw.Close();
-                        fs1.Close();
                     }
                 }
                 catch (Exception)
