@@ -26,7 +26,7 @@ namespace App
     }
 
     /// <summary>
-    /// Interaction logic for abouts.xaml
+    /// Interaction logic for MainWindow.xaml
     /// </summary>
     public partial class MainWindow : ModernWindow
     {

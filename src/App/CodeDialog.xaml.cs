@@ -8,7 +8,7 @@ using FirstFloor.ModernUI.Windows.Controls;
 namespace App
 {
     /// <summary>
-    /// Interaction logic for debat.xaml
+    /// Interaction logic for CodeDialog.xaml
     /// </summary>
     public partial class CodeDialog : ModernWindow
     {
