@@ -216,7 +216,7 @@ namespace CyletorStub
         }
 
         // op 1: data starts with the flag "1"/"0" (include transfers not yet accepted). The body
-        // is read by SigningPage2.czyJestZlecenieAS_Odp with a plain text search, not as XML.
+        // is read by WidokZagregowany.czyJestZlecenieAS_Odp with a plain text search, not as XML.
         Odpowiedz Widok(string data)
         {
             bool wszystkie = data.StartsWith("1");

@@ -10,27 +10,27 @@ using mideLio;
 
 namespace App
 {
-    public sealed partial class SigningPage2 : System.Windows.Controls.UserControl, FirstFloor.ModernUI.Windows.IContent
+    public sealed partial class WidokZagregowany : System.Windows.Controls.UserControl, FirstFloor.ModernUI.Windows.IContent
     {
         /// <summary>
         /// Bound to entriesGrid in the constructor. It is refilled in place with Clear and Add
         /// rather than replaced, so the grid keeps showing this same collection.
         /// </summary>
-        private System.Collections.ObjectModel.ObservableCollection<GrupaPrzelewow> m_listaGrup_O = new System.Collections.ObjectModel.ObservableCollection<GrupaPrzelewow>();
+        private System.Collections.ObjectModel.ObservableCollection<GrupaPrzelewow> m_listaGrup = new System.Collections.ObjectModel.ObservableCollection<GrupaPrzelewow>();
         /// <summary>
         /// Order code from the last server reply. Empty means no pending order: the three code
         /// buttons then do nothing, and CzyscOgoleAS hides codePanel.
         /// </summary>
         public string code = "";
-        private System.Collections.Generic.Dictionary<string, string> m_tablicaOpisowInformacji_O =
+        private System.Collections.Generic.Dictionary<string, string> m_tablicaOpisowInformacji =
 new System.Collections.Generic.Dictionary<string, string>();
         /// <summary>
         /// Text of the reply's Error element. CzyscOgoleAS shows it in contractorPanel only when it
-        /// is non-empty and the profile passes CzyJestRSAwiSerpis.
+        /// is non-empty and the profile has pokKontrah set.
         /// </summary>
-        private string error_O = "";
+        private string error = "";
         /// <summary>
-        /// Second part of the Msg element. It is the data that WyslijDoPodpisania_mideLio signs and
+        /// Second part of the Msg element. It is the data that WyslijDoPodpisania signs and
         /// that OknoKodu is opened with.
         /// </summary>
         private string m_showMySubject = "";
@@ -40,7 +40,7 @@ new System.Collections.Generic.Dictionary<string, string>();
         /// </summary>
         private bool m_CzyKodNaKarteSMS;
 
-        public SigningPage2()
+        public WidokZagregowany()
         {
             System.Diagnostics.Trace.WriteLine("Entering fcn");
             InitializeComponent();
@@ -50,7 +50,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             // Clears any group picked earlier, so the details page never starts from an old
             // selection.
             MainApp.m_zaznaczonaGrupa.czysc();
-            entriesGrid.ItemsSource = m_listaGrup_O;
+            entriesGrid.ItemsSource = m_listaGrup;
         }
 
         public void OnNavigatedTo(NavigationEventArgs e)
@@ -61,7 +61,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             userInfoText.Text = MainApp.CurrentProfile.tKlient + StringConstants.Get(18850) + MainApp.CurrentProfile.Unit;
 
             // The result is always false. The order data arrives later in czyJestZlecenieAS_Odp.
-            bool b = this.AktualizacjaInformacjiOZleceniu();
+            this.AktualizacjaInformacjiOZleceniu();
         }
 
         public void OnFragmentNavigation(FirstFloor.ModernUI.Windows.Navigation.FragmentNavigationEventArgs e)
@@ -83,8 +83,8 @@ new System.Collections.Generic.Dictionary<string, string>();
         {
             try
             {
-                // The button sits in the row template, so its DataContext is that row's Group. If
-                // the sender is not a Button, the outer catch logs the exception.
+                // The button sits in the row template, so its DataContext is that row's
+                // GrupaPrzelewow. If the sender is not a Button, the outer catch logs the exception.
                 var grupa_Info = (sender as System.Windows.Controls.Button).DataContext as GrupaPrzelewow;
                 if (grupa_Info == null)
                 {
@@ -143,15 +143,15 @@ new System.Collections.Generic.Dictionary<string, string>();
             {
                 // Sends the signature with the flag false. In SMS mode the user then types the PIN
                 // and presses Zatwierdź, which sends the flag true.
-                if (WyslijDoPodpisania_mideLio(false) == true)
+                if (WyslijDoPodpisania(false) == true)
                 {
                     if (m_CzyKodNaKarteSMS == true)
                     {
-                        System.Windows.MessageBoxResult o = ModernDialog.ShowMessage("Wpisz kod PIN z SMS, a następnie kliknij Zatwierdź", "", System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                        ModernDialog.ShowMessage("Wpisz kod PIN z SMS, a następnie kliknij Zatwierdź", "", System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                     }
                     else
                     {
-                        ZakodujMySubject_mideLio(m_showMySubject);
+                        PokazKod(m_showMySubject);
                     }
                 }
 
@@ -166,9 +166,9 @@ new System.Collections.Generic.Dictionary<string, string>();
             MainApp.ResetIdleTimer();
             if (code.Length > 0)
             {
-                if (WyslijDoPodpisania_mideLio(true) == true)
+                if (WyslijDoPodpisania(true) == true)
                 {
-                    System.Windows.MessageBoxResult o = ModernDialog.ShowMessage("Zakodowano i weryfikujemy", "", System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    ModernDialog.ShowMessage("Zakodowano i weryfikujemy", "", System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 }
 
                 AktualizacjaInformacjiOZleceniu();
@@ -182,9 +182,9 @@ new System.Collections.Generic.Dictionary<string, string>();
             {
                 // Sends the same request as the sign button, flag false included. Only the message
                 // shown afterwards differs.
-                if (WyslijDoPodpisania_mideLio(false) == true)
+                if (WyslijDoPodpisania(false) == true)
                 {
-                    System.Windows.MessageBoxResult o = ModernDialog.ShowMessage("Anulowano zlecenie", "", System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    ModernDialog.ShowMessage("Anulowano zlecenie", "", System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 }
 
                 AktualizacjaInformacjiOZleceniu();
@@ -194,7 +194,7 @@ new System.Collections.Generic.Dictionary<string, string>();
         private void btnOdsw_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             MainApp.ResetIdleTimer();
-            bool b = this.AktualizacjaInformacjiOZleceniu();
+            this.AktualizacjaInformacjiOZleceniu();
         }
 
         private void btnUstawienia_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -217,24 +217,24 @@ new System.Collections.Generic.Dictionary<string, string>();
         private bool AktualizacjaInformacjiOZleceniu()
         {
             PokazLadowanie();
-            m_listaGrup_O.Clear();
+            m_listaGrup.Clear();
 
             // Returns with the spinner still showing. Only CzyscOgoleAS brings the content panel
             // back.
             if (MainApp.czyZalogowany == false)
             {
-                System.Windows.MessageBoxResult o = ModernDialog.ShowMessage(mideLio.Properties.Resources.NotLoggedIn, mideLio.Properties.Resources.MessageCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                ModernDialog.ShowMessage(mideLio.Properties.Resources.NotLoggedIn, mideLio.Properties.Resources.MessageCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 return false;
             }
 
             string sprNrAutoryzacyjny = MainApp.CurrentProfile.pokNiezaakceptowane ? StringConstants.Get(12056) : StringConstants.Get(566);
             string separator = StringConstants.Get(19148);
             // Built as flag, separator, profile id, then a trailing separator.
-            string wiadomosc = sprNrAutoryzacyjny + separator + MainApp.CurrentProfile.Uid.ToString() + StringConstants.Get(19148);
+            string wiadomosc = sprNrAutoryzacyjny + separator + MainApp.CurrentProfile.Uid + StringConstants.Get(19148);
 
             if (!MainApp.SendProfileRequest(1, wiadomosc, new MainApp.ProfileCompletedHandler(czyJestZlecenieAS_Odp)))
             {
-                var o = ModernDialog.ShowMessage(mideLio.Properties.Resources.ConnectionError, mideLio.Properties.Resources.MessageCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                ModernDialog.ShowMessage(mideLio.Properties.Resources.ConnectionError, mideLio.Properties.Resources.MessageCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 // The callback will not run, so the panels must be restored here.
                 CzyscOgoleAS();
             }
@@ -244,22 +244,22 @@ new System.Collections.Generic.Dictionary<string, string>();
 
         private void czyJestZlecenieAS_Odp(object sender, mideLio.CYLETOR.proxCompletedEventArgs completeEvent)
         {
-            // A scratch Group used only to test whether each entry parses. A fresh Group is added
-            // for every entry that passes.
+            // A scratch GrupaPrzelewow used only to test whether each entry parses. A fresh one is
+            // added for every entry that passes.
             GrupaPrzelewow o = new GrupaPrzelewow();
 
             // State is reset before any check, so every failure branch leaves no old code or
             // subject behind.
             code = "";
             m_showMySubject = "";
-            m_tablicaOpisowInformacji_O.Clear();
-            m_listaGrup_O.Clear();
+            m_tablicaOpisowInformacji.Clear();
+            m_listaGrup.Clear();
 
             try
             {
                 if (completeEvent.Error != null)
                 {
-                    var o2 = ModernDialog.ShowMessage(mideLio.Properties.Resources.ConnectionError, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    ModernDialog.ShowMessage(mideLio.Properties.Resources.ConnectionError, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                     LogPracy.zapiszError("P: " + completeEvent.Error.Message);
                     // Any transport error, non-1 status, null result or missing session logs the
                     // user out and skips CzyscOgoleAS.
@@ -270,14 +270,14 @@ new System.Collections.Generic.Dictionary<string, string>();
                 {
                     if (completeEvent._wyn == 0)
                     {
-                        var o2 = ModernDialog.ShowMessage(mideLio.Properties.Resources.ServerError + StringConstants.Get(260) + completeEvent._opis, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                        ModernDialog.ShowMessage(mideLio.Properties.Resources.ServerError + StringConstants.Get(260) + completeEvent._opis, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                         LogPracy.zapiszError("P: " + mideLio.Properties.Resources.ServerError + StringConstants.Get(260) + completeEvent._opis);
                         MainApp.Logout(false);
                         return;
                     }
                     else
                     {
-                        var o2 = ModernDialog.ShowMessage(completeEvent._wyn.ToString() + StringConstants.Get(260) + completeEvent._opis, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                        ModernDialog.ShowMessage(completeEvent._wyn.ToString() + StringConstants.Get(260) + completeEvent._opis, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                         LogPracy.zapiszError("P: " + completeEvent._wyn.ToString() + StringConstants.Get(260) + completeEvent._opis);
                         MainApp.Logout(false);
                         return;
@@ -285,7 +285,7 @@ new System.Collections.Generic.Dictionary<string, string>();
                 }
                 else if (completeEvent._odp == null)
                 {
-                    var o2 = ModernDialog.ShowMessage(StringConstants.Get(18322), mideLio.Properties.Resources.MessageCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    ModernDialog.ShowMessage(StringConstants.Get(18322), mideLio.Properties.Resources.MessageCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                     LogPracy.zapiszError("P: " + completeEvent._odp + "<");
                     MainApp.Logout(false);
                     return;
@@ -309,7 +309,7 @@ new System.Collections.Generic.Dictionary<string, string>();
 
                     try
                     {
-                        error_O = this.GetInnerTextFromXml(wynik, "Error");
+                        error = this.GetInnerTextFromXml(wynik, "Error");
 
                         string Msg = this.GetInnerTextFromXml(wynik, "Msg");
 
@@ -349,12 +349,12 @@ new System.Collections.Generic.Dictionary<string, string>();
                             // Drops a leading "&deg;" marker before the entries are split.
                             if (listaInf.StartsWith("&deg;")) listaInf = listaInf.Substring(5);
 
-                            // Entries are separated by '|'. Only entries that Group.Wczytaj
+                            // Entries are separated by '|'. Only entries that GrupaPrzelewow.parsuj
                             // accepts become rows.
                             string[] i2 = listaInf.Split(new char[] { '|' });
                             foreach (string opis in i2)
                             {
-                                if (o.parsuj(opis)) m_listaGrup_O.Add(new GrupaPrzelewow(opis));
+                                if (o.parsuj(opis)) m_listaGrup.Add(new GrupaPrzelewow(opis));
                                 o.czysc();
                             }
                         }
@@ -365,7 +365,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             }
             catch (Exception ex)
             {
-                var o2 = ModernDialog.ShowMessage(ex.Message, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                ModernDialog.ShowMessage(ex.Message, mideLio.Properties.Resources.ErrorCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 LogPracy.zapiszError("O:" + ex.Message);
             }
 
@@ -407,17 +407,17 @@ new System.Collections.Generic.Dictionary<string, string>();
                 codePanel.Visibility = System.Windows.Visibility.Collapsed;
             }
 
-            if (error_O.Length > 0 && MainApp.CurrentProfile.pokKontrah)
+            if (error.Length > 0 && MainApp.CurrentProfile.pokKontrah)
             {
                 contractorPanel.Visibility = System.Windows.Visibility.Visible;
-                infoText.Text = error_O;
+                infoText.Text = error;
             }
             else
             {
                 contractorPanel.Visibility = System.Windows.Visibility.Collapsed;
             }
 
-            if (m_listaGrup_O.Count() > 0)
+            if (m_listaGrup.Count() > 0)
             {
                 listPanel.Visibility = System.Windows.Visibility.Visible;
             }
@@ -475,7 +475,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             return wynik;
         }
 
-        private bool WyslijDoPodpisania_mideLio(bool czyJestWeryfikacja = true)
+        private bool WyslijDoPodpisania(bool czyJestWeryfikacja = true)
         {
             bool wynik = false;
             string odpowiedz = "";
@@ -487,14 +487,14 @@ new System.Collections.Generic.Dictionary<string, string>();
             // With no certificates the user is told, and nothing is sent to the server.
             if (MainApp.CurrentProfile.tListaCertow.Count() == 0)
             {
-                System.Windows.MessageBoxResult o = ModernDialog.ShowMessage(StringConstants.Get(19047), mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                ModernDialog.ShowMessage(StringConstants.Get(19047), mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 return false;
             }
 
             CertBankowy certyfikat = crypto.wybierzCert(MainApp.CurrentProfile.tListaCertow);
             if (certyfikat == null)
             {
-                System.Windows.MessageBoxResult o = ModernDialog.ShowMessage(mideLio.Properties.Resources.CertificateNotFound, mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                ModernDialog.ShowMessage(mideLio.Properties.Resources.CertificateNotFound, mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 return false;
             }
 
@@ -531,13 +531,13 @@ new System.Collections.Generic.Dictionary<string, string>();
                         }
                         else
                         {
-                            System.Windows.MessageBoxResult o = ModernDialog.ShowMessage(StringConstants.Get(22986) + odpowiedz + StringConstants.Get(22999) + status, mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                            ModernDialog.ShowMessage(StringConstants.Get(22986) + odpowiedz + StringConstants.Get(22999) + status, mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    System.Windows.MessageBoxResult o = ModernDialog.ShowMessage(ex.Message, mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    ModernDialog.ShowMessage(ex.Message, mideLio.Properties.Resources.SigningCaption, System.Windows.MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 }
             }
 
@@ -545,12 +545,11 @@ new System.Collections.Generic.Dictionary<string, string>();
         }
 
         /// <summary>
-        /// The parameter hides the field of the same name, so the dialog gets whatever the caller
-        /// passes.
+        /// Shows the given text in the code window.
         /// </summary>
-        private void ZakodujMySubject_mideLio(string m_showMySubject)
+        private void PokazKod(string kod)
         {
-            bool? wynik = new OknoKodu(m_showMySubject).ShowDialog();
+            new OknoKodu(kod).ShowDialog();
         }
     }
 }
