@@ -12,11 +12,11 @@ namespace App
         /// CryptReleaseContext.
         /// </summary>
         [DllImport("Advapi32.dll", SetLastError = true)]
-        public static extern bool CryptSetProvParam(IntPtr p0, uint p1, IntPtr p2, uint p3);
+        public static extern bool CryptSetProvParam(IntPtr hProv, uint dwParam, IntPtr pvData, uint dwFlags);
         [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern bool CryptAcquireContext(ref IntPtr p0, String p1, String p2, uint p3, uint p4);
+        public static extern bool CryptAcquireContext(ref IntPtr hProv, String pszContainer, String pszProvider, uint dwProvType, uint dwFlags);
         [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern void CryptReleaseContext(IntPtr p0, uint p1);
+        public static extern void CryptReleaseContext(IntPtr hProv, uint dwFlags);
 
         /// <summary>
         /// True when a CryptoAPI RSA provider (PROV_RSA_FULL) opens with a verify-only context.

@@ -9,7 +9,7 @@ using FirstFloor.ModernUI.Windows.Controls;
 
 namespace App
 {
-    public static partial class Diagnostics2
+    public static partial class Diagnostics
     {
         private static string _Creator = StringConstants.Get(12200);
         private static string _Copyright = StringConstants.Get(12215);
@@ -61,7 +61,7 @@ namespace App
                 MainApp.Logout(false);
 
             }
-            Title = Diagnostics2.isIdleTimeout ? StringConstants.Get(12236) : StringConstants.Get(12200);
+            Title = Diagnostics.isIdleTimeout ? StringConstants.Get(12236) : StringConstants.Get(12200);
         }
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)

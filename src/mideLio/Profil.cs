@@ -20,7 +20,7 @@ namespace mideLio
         private string nazwaField;
         private string nazwaBankuField;
         private string opisField;
-        private bool spokField1;
+        private bool pokNiezaakceptowaneField;
 
         /// <summary>
         /// The t-prefixed members are per-session data marked XmlIgnore; Clear and CopyFrom reset
@@ -145,11 +145,11 @@ namespace mideLio
         {
             get
             {
-                return this.spokField1;
+                return this.pokNiezaakceptowaneField;
             }
             set
             {
-                this.spokField1 = value;
+                this.pokNiezaakceptowaneField = value;
             }
         }
         /// <remarks/>

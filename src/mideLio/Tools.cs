@@ -223,7 +223,7 @@ namespace mideLio
 
                 // Clears the cached PIN so the card asks for it on every signing. The return value
                 // is ignored.
-                Tools.ClearPINCache2(RSACsp);
+                Tools.ClearPINCache(RSACsp);
 
                 SHA1Managed sh = new SHA1Managed();
 
@@ -268,7 +268,7 @@ namespace mideLio
                     return "";
                 }
 
-                Tools.ClearPINCache2(RSACsp);
+                Tools.ClearPINCache(RSACsp);
 
                 byte[] doOdszyfrowania1 = Convert.FromBase64String(doOdszyfrowania);
                 byte[] szyfr = RSACsp.Decrypt(doOdszyfrowania1, false);
@@ -292,7 +292,7 @@ namespace mideLio
         /// exchange PIN (33). Returns true only if both succeed. The handle is always released,
         /// even after a partial failure.
         /// </summary>
-        public static bool ClearPINCache2(RSACryptoServiceProvider key)
+        public static bool ClearPINCache(RSACryptoServiceProvider key)
         {
             bool operationStatus = false;
             IntPtr hProv = IntPtr.Zero;

@@ -7,7 +7,7 @@ namespace mideLio.CYLETOR
         
         // CODEGEN: Generating message contract since the wrapper name (proxRequest) of message proxRequest does not match the default value (prox)
         [System.ServiceModel.OperationContractAttribute(Name="prox", Action="CYLETOR_PP/prox", ReplyAction="*")]
-        proxResponse Proxy(proxRequest request);
+        proxResponse prox(proxRequest request);
         
         [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="CYLETOR_PP/prox", ReplyAction="*")]
         System.IAsyncResult Beginprox(proxRequest request, System.AsyncCallback callback, object asyncState);

@@ -125,9 +125,9 @@ namespace mideLio.CYLETOR
         public event System.EventHandler<proxCompletedEventArgs> proxCompleted;
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        mideLio.CYLETOR.proxResponse mideLio.CYLETOR.CYLETOR_PPSoap.Proxy(mideLio.CYLETOR.proxRequest request)
+        mideLio.CYLETOR.proxResponse mideLio.CYLETOR.CYLETOR_PPSoap.prox(mideLio.CYLETOR.proxRequest request)
         {
-            return base.Channel.Proxy(request);
+            return base.Channel.prox(request);
         }
         
         public int prox(string id, string code, string session, int op, string data, out int _wyn, out string _opis, out string _odp, out string _s2)
@@ -138,7 +138,7 @@ namespace mideLio.CYLETOR
             inValue.session = session;
             inValue.op = op;
             inValue.data = data;
-            mideLio.CYLETOR.proxResponse retVal = ((mideLio.CYLETOR.CYLETOR_PPSoap)(this)).Proxy(inValue);
+            mideLio.CYLETOR.proxResponse retVal = ((mideLio.CYLETOR.CYLETOR_PPSoap)(this)).prox(inValue);
             _wyn = retVal._wyn;
             _opis = retVal._opis;
             _odp = retVal._odp;
