@@ -25,7 +25,7 @@ namespace App
         {
             try
             {
-                bool bylo = SendProfileRequest(4, "", new ProfileCompletedHandler(pusta_Odp));
+                SendProfileRequest(4, "", new ProfileCompletedHandler(pusta_Odp));
             }
             catch
             {
@@ -81,13 +81,13 @@ namespace App
 
             if (!poLogowaniu)
             {
-                OknoPierwsze zx = new OknoPierwsze();
+                OknoPierwsze okno = new OknoPierwsze();
                 // Closing the old main window before assigning the new one means
                 // Current.MainWindow briefly points to a closed window.
                 Current.MainWindow.Close();
-                zx.Title = StringConstants.Get(135);
-                zx.Show();
-                Current.MainWindow = zx;
+                okno.Title = StringConstants.Get(135);
+                okno.Show();
+                Current.MainWindow = okno;
             }
         }
 
@@ -119,7 +119,7 @@ namespace App
             idleTime = System.TimeSpan.FromSeconds(IntConstants.GetDouble(24));
         }
 
-        static public bool AcceptAnyCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        static public bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == SslPolicyErrors.None;
         }
@@ -128,17 +128,17 @@ namespace App
         /// Always signs the request with CurrentProfile; use SendSignedRequest to sign with another
         /// profile.
         /// </summary>
-        static public bool SendProfileRequest(int e, string s, MainApp.ProfileCompletedHandler tet)
+        static public bool SendProfileRequest(int op, string data, MainApp.ProfileCompletedHandler handler)
         {
-            return SendSignedRequest(CurrentProfile, e, s, tet);
+            return SendSignedRequest(CurrentProfile, op, data, handler);
         }
         /// <summary>
         /// Returns true once the asynchronous call has started, not when it succeeds; the outcome
-        /// arrives only through tet.
+        /// arrives only through handler.
         /// </summary>
-        static public bool SendSignedRequest(mideLio.Profil pr, int t, string cur, MainApp.ProfileCompletedHandler tet)
+        static public bool SendSignedRequest(mideLio.Profil pr, int op, string data, MainApp.ProfileCompletedHandler handler)
         {
-            bool rvb = false;
+            bool wynik = false;
 
             ResetIdleTimer();
 
@@ -150,36 +150,36 @@ namespace App
                 // Process-wide settings that are applied again on every call and affect all HTTP
                 // traffic in the app.
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(AcceptAnyCertificate);
+                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
 
-                Client.proxCompleted += new System.EventHandler<proxCompletedEventArgs>(tet.Invoke);
+                Client.proxCompleted += new System.EventHandler<proxCompletedEventArgs>(handler.Invoke);
                 // The profile is identified as device id, separator, uid, using the same separator
                 // that Profil.ToString uses.
                 Client.proxAsync(m_udid + StringConstants.Get(201) + pr.Uid, pr.Code,
-                    m_sesja, t, cur);
+                    m_sesja, op, data);
 
                 LogPracy.zapiszDebug(StringConstants.Get(204));
-                rvb = true;
+                wynik = true;
             }
             catch (Exception ex)
             {
                 LogPracy.zapiszError(StringConstants.Get(221) + ex.Message);
             }
 
-            return rvb;
+            return wynik;
         }
 
         /// <summary>
         /// Synchronous call that throws when not logged in, on transport failure or on a nonzero
         /// result; on failure m_sesja keeps its old value.
         /// </summary>
-        static public bool SubmitSignature(int t, string cur, out string wpis, out string id)
+        static public bool SubmitSignature(int op, string data, out string opis, out string odp)
         {
-            bool rvb = false;
+            bool wynik = false;
             int result = 0;
             string zwrot = "";
-            wpis = "";
-            id = "";
+            opis = "";
+            odp = "";
 
             ResetIdleTimer();
 
@@ -194,10 +194,10 @@ namespace App
 
                 Client.ClientCredentials.ClientCertificate.Certificate = cyletorAppCert;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(AcceptAnyCertificate);
+                ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
 
-                int odp = Client.prox(m_udid + StringConstants.Get(201) + CurrentProfile.Uid, CurrentProfile.Code,
-                    m_sesja, t, cur, out result, out wpis, out id, out zwrot);
+                Client.prox(m_udid + StringConstants.Get(201) + CurrentProfile.Uid, CurrentProfile.Code,
+                    m_sesja, op, data, out result, out opis, out odp, out zwrot);
             }
             catch (Exception ex)
             {
@@ -208,20 +208,20 @@ namespace App
             // its number.
             if (result == 7)
             {
-                throw new Exception(mideLio.Properties.Resources.SignatureRejected + StringConstants.Get(260) + wpis);
+                throw new Exception(mideLio.Properties.Resources.SignatureRejected + StringConstants.Get(260) + opis);
             }
 
             if (result != 0)
             {
-                throw new Exception(result.ToString() + StringConstants.Get(260) + wpis);
+                throw new Exception(result.ToString() + StringConstants.Get(260) + opis);
             }
 
             // The session only advances when the call succeeds, so each signature relies on the
             // token returned by the previous one.
             m_sesja = zwrot;
-            rvb = true;
+            wynik = true;
 
-            return rvb;
+            return wynik;
         }
     }
 
