@@ -33,9 +33,9 @@ namespace App
 
         private Crypto m_crypto;
 
-        static public void ApplyTimeoutSettings(int e)
+        static public void ApplyTimeoutSettings(int maxIdleTime)
         {
-            ServicePointManager.MaxServicePointIdleTime = e;
+            ServicePointManager.MaxServicePointIdleTime = maxIdleTime;
             ServicePointManager.Expect100Continue = false;
             if (ServicePointManager.DefaultConnectionLimit >= 1)
             {
@@ -49,7 +49,7 @@ namespace App
 
         public MainApp()
         {
-            m_udid = cng();
+            m_udid = BuildDeviceId();
 
             m_crypto = new Crypto();
 
@@ -62,7 +62,7 @@ namespace App
                 Config = new mideLio.mideLioCfg();
                 new mideLio.Tools().cfg_wczytaj();
                 Config.Version = IntConstants.Get(124);
-                bool jest = m_crypto.CheckProvider();
+                m_crypto.CheckProvider();
             }
             catch (Exception ex)
             {
@@ -93,8 +93,7 @@ namespace App
                 catch { }
                 mideLio.LogPracy.setEnv(gdzieLog, czyLog);
 
-                string bby = StringConstants.Get(1092);
-                cyletorAppCert = new X509Certificate2(File.ReadAllBytes(StringConstants.Get(1482).Substring(IntConstants.Get(192)) + StringConstants.Get(1638) + bby), StringConstants.Get(12056));
+                cyletorAppCert = new X509Certificate2(File.ReadAllBytes(StringConstants.Get(1482).Substring(IntConstants.Get(192)) + StringConstants.Get(1638) + StringConstants.Get(1092)), StringConstants.Get(12056));
 
             }
             catch (Exception ex)
@@ -116,7 +115,7 @@ namespace App
             {
                 if (SystemParameters.IsRemoteSession)
                 {
-                    MessageBoxResult blad = MessageBox.Show(StringConstants.Get(1));
+                    MessageBox.Show(StringConstants.Get(1));
                     Current.Shutdown();
                 }
 
@@ -140,10 +139,10 @@ namespace App
             catch { }
         }
 
-        private string cng()
+        private string BuildDeviceId()
         {
-            string ps2 = "";
-            string cng0 = "";
+            string serial = "";
+            string deviceId = "";
             try
             {
                 string queryMB = StringConstants.Get(265);
@@ -155,17 +154,17 @@ namespace App
                 {
                     while (searcher.MoveNext())
                     {
-                        ps2 = Convert.ToString(((ManagementObject)searcher.Current)[StringConstants.Get(406)]).Trim();
+                        serial = Convert.ToString(((ManagementObject)searcher.Current)[StringConstants.Get(406)]).Trim();
                     }
                 }
 
 
-                if (ps2.Length < 16 || ps2.Substring(0, 16) == StringConstants.Get(415))
+                if (serial.Length < 16 || serial.Substring(0, 16) == StringConstants.Get(415))
                 {
                     string strDriveLetter = "";
-                    ManagementObjectSearcher searcher222222 = new ManagementObjectSearcher(StringConstants.Get(432));
+                    ManagementObjectSearcher driveSearcher = new ManagementObjectSearcher(StringConstants.Get(432));
                     int i = 0;
-                    using (ManagementObjectCollection.ManagementObjectEnumerator searcher = searcher222222.Get().GetEnumerator())
+                    using (ManagementObjectCollection.ManagementObjectEnumerator searcher = driveSearcher.Get().GetEnumerator())
                     {
                         while (searcher.MoveNext())
                         {
@@ -174,10 +173,10 @@ namespace App
                             {
                                 if (queryObj[StringConstants.Get(491)] != null) strDriveLetter = Convert.ToString(queryObj[StringConstants.Get(491)]);
                             }
-                            i += 32;
+                            i++;
                         }
                     }
-                    ps2 = strDriveLetter + ps2;
+                    serial = strDriveLetter + serial;
                 }
             }
             catch (Exception ex)
@@ -185,17 +184,16 @@ namespace App
                 Debug.WriteLine(StringConstants.Get(516) + ex.Message + ex.StackTrace);
             }
 
-            cng0 = ps2.Replace(StringConstants.Get(563), "").Trim();
-            var cng1 = cng0.Replace(StringConstants.Get(566), "");
-            var cng2 = cng1.Replace(StringConstants.Get(569), "").Trim();
+            deviceId = serial.Replace(StringConstants.Get(563), "").Trim();
+            var cleanId = deviceId.Replace(StringConstants.Get(566), "").Replace(StringConstants.Get(569), "").Trim();
 
-            if (cng2.Length < 33)
+            if (cleanId.Length < 33)
             {
-                mideLio.LogPracy.zapiszError(StringConstants.Get(572) + cng0);
-                cng0 = StringConstants.Get(653) + cng2;
+                mideLio.LogPracy.zapiszError(StringConstants.Get(572) + deviceId);
+                deviceId = StringConstants.Get(653) + cleanId;
 
             }
-            return cng0;
+            return deviceId;
         }
 
         private bool cnh()

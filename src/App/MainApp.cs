@@ -38,8 +38,8 @@ namespace App
 
         static public string CurrentAction;
         /// <summary>
-        /// Device identifier built by cng() in the constructor; it prefixes every profile uid sent
-        /// to the service.
+        /// Device identifier built by BuildDeviceId() in the constructor; it prefixes every profile uid
+        /// sent to the service.
         /// </summary>
         static public string m_udid;
         /// <summary>
