@@ -24,9 +24,7 @@ namespace App
         {
             get
             {
-                string lb_wer = "lb_wer";
-                int ver = MainApp.Config.Version;
-                return lb_wer + ver.ToString();
+                return "lb_wer" + MainApp.Config.Version.ToString();
             }
         }
 
@@ -42,7 +40,7 @@ namespace App
             }
             catch (Exception exc)
             {
-                MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(MainApp.WyjatekKomunikat(exc), mideLio.Languages.Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                ModernDialog.ShowMessage(MainApp.WyjatekKomunikat(exc), mideLio.Languages.Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
             }
         }
     }

@@ -86,7 +86,7 @@ namespace App
 
             // Substring(0, 8) throws ArgumentOutOfRangeException when the identifier's string form
             // has fewer than 8 characters, and navigation then fails before the page is usable.
-            m_iv = MainApp.m_udid.ToString().Substring(0, 8).OdbSha();
+            m_iv = MainApp.m_udid.Substring(0, 8).OdbSha();
             // The udid and m_iv are joined with one space; the same pair is written to the log and
             // signed in UstalProfil, so changing the separator changes what the service receives.
             m_sha2 = MainApp.m_udid + " " + m_iv;
@@ -125,7 +125,7 @@ namespace App
                 error = Lang.msg_zmianaHasla;
             if (error.Length > 0)
             {
-                MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(error, Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                ModernDialog.ShowMessage(error, Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                 return;
             }
 
@@ -141,7 +141,7 @@ namespace App
                 }
                 catch (Exception ex)
                 {
-                    MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(Lang.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    ModernDialog.ShowMessage(Lang.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                     LogPracy.zapiszError("UstalKod " + MainApp.WyjatekKomunikat(ex));
                     return;
                 }
@@ -167,7 +167,7 @@ namespace App
                 }
                 catch (Exception ex)
                 {
-                    MessageBoxResult messageBoxResult = ModernDialog.ShowMessage(Lang.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
+                    ModernDialog.ShowMessage(Lang.msg_errDecrypt + "\n" + MainApp.WyjatekKomunikat(ex), Lang.msg_err, MessageBoxButton.OK, OwnerWindowHolder.OwnerWindow);
                     LogPracy.zapiszError("UstalProfil " + MainApp.WyjatekKomunikat(ex));
                     return;
                 }
@@ -220,7 +220,7 @@ namespace App
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback = null;
 
-                int rs = client.prox(m_sha2, CodeInput.Text, "", 1, "", out rc, out status, out syserr, out ser);
+                client.prox(m_sha2, CodeInput.Text, "", 1, "", out rc, out status, out syserr, out ser);
 
                 try
                 {
@@ -228,7 +228,7 @@ namespace App
                     // catch ignores every failure so it can never block enrolment.
                     if (!Debugger.IsAttached)
                     {
-                        int rs2 = client.prox("CzasAplikacjiIntern", CodeInput.Text, "", 2, "", out iRc2, out postAnswer, out responseFromServer, out answerTail);
+                        client.prox("CzasAplikacjiIntern", CodeInput.Text, "", 2, "", out iRc2, out postAnswer, out responseFromServer, out answerTail);
                         if (iRc2 == 0)
                         {
                             if (!string.IsNullOrEmpty(responseFromServer))
@@ -307,7 +307,7 @@ namespace App
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback = null;
 
-                int rs = client.prox(m_sha2, CodeInput.Text, "", 3, dane, out rc, out status, out syserr, out fullcert);
+                client.prox(m_sha2, CodeInput.Text, "", 3, dane, out rc, out status, out syserr, out fullcert);
             }
             catch (Exception e)
             {
