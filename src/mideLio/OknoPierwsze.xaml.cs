@@ -34,7 +34,7 @@ namespace mideLio
                 int wynik = czyJestAntywirus();
                 // Any result other than 1 triggers the warning: -1 means no product is listed, -2
                 // means no entry matched or a query error occurred. Declining closes the main
-                // window. Accepting only logs the error, and App.czyAntywirus stays unset.
+                // window. Accepting only logs the error, and MainApp.czyAntywirus stays unset.
                 if (wynik != 1){
                     if (MessageBox.Show("Brak włączonego i aktualnego oprogramowania antywirusowego.\n" +
                         "Czy kontynuować pomimo tego ?", "Błąd zabezpieczeń", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
@@ -97,8 +97,8 @@ namespace mideLio
                                     // An entry passes only if bits 8–15 equal 0x10 and the low
                                     // byte is not 0x10. For example, 0x061000 gives 0x1000 and
                                     // 0x00, so the method returns 1.
-                                    if ((pStan & 0x0000ff00) != (int)0x00001000) continue;
-                                    if ((pStan & 0x000000ff) != (int)0x00000010) return 1; // istnieje aktywny i aktualny antywirus
+                                    if ((pStan & 0x0000ff00) != 0x00001000) continue;
+                                    if ((pStan & 0x000000ff) != 0x00000010) return 1; // istnieje aktywny i aktualny antywirus
                                 }
                                 catch
                                 { }
@@ -130,7 +130,7 @@ namespace mideLio
         /// </summary>
         string SprawdzOS() {
             string ret = "";
-            // Produces a text like " ver. <progVer> <wersjaNOE>; .NET: 4.6.2; OS: Windows 10
+            // Produces a text like " ver. <wersja> <wersjaNOE>; .NET: 4.6.2; OS: Windows 10
             // <Version>", which is appended to the start log entry.
             ret = " ver. " + MainApp.wersja + " " + MainApp.wersjaNOE + "; .NET: ";
             // The 32-bit view is used here, unlike the antivirus check.

@@ -210,10 +210,9 @@ namespace mideLio
             Clear();
             try
             {
-                string k = razem;
                 // Fields are split on a single char from a constant, and that char must match the
                 // separator ToString writes or round-tripping breaks.
-                string[] p = k.Split(new char[] { (char)App.IntConstants.Get(836) });
+                string[] p = razem.Split(new char[] { (char)App.IntConstants.Get(836) });
                 // With fewer than five parts, fields already assigned stay set and the others
                 // remain empty after Clear.
                 Code = p[0];

@@ -352,7 +352,7 @@ namespace mideLio
 
 
         /// <summary>
-        /// Writes App.m_cfg to %LOCALAPPDATA%\mideLio\cfg.xml, overwriting any existing file.
+        /// Writes MainApp.Config to %LOCALAPPDATA%\mideLio\cfg.xml, overwriting any existing file.
         /// Returns false on any error, without saying which.
         /// </summary>
         public bool cfg_zapisz()
@@ -384,7 +384,7 @@ namespace mideLio
         }
 
         /// <summary>
-        /// A missing file returns false and leaves App.m_cfg untouched. A corrupt file also returns
+        /// A missing file returns false and leaves MainApp.Config untouched. A corrupt file also returns
         /// false.
         /// </summary>
         public bool cfg_wczytaj()

@@ -35,10 +35,10 @@ namespace mideLio
         /// </summary>
         private void Idle_Tick(object sender, EventArgs e)
         {
-            // Adds one second per tick; other code resets App.idleTime through App.IdleReset on
-            // user actions.
+            // Adds one second per tick; other code resets MainApp.idleTime through
+            // MainApp.ResetIdleTimer on user actions.
             MainApp.idleTime = MainApp.idleTime.Add(TimeSpan.FromSeconds(1));
-            // Over 10 minutes the timer is stopped before logging out, so wyloguj is called only
+            // Over 10 minutes the timer is stopped before logging out, so Logout is called only
             // once. czyTimeout tells OknoPierwsze that the logout was caused by timeout.
             if (MainApp.idleTime > TimeSpan.FromMinutes(10))
             {

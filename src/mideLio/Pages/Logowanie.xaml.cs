@@ -175,8 +175,8 @@ namespace mideLio.Pages
             st4.Background = Brushes.Transparent;
             try
             {
-                // pp keeps a copy of the chosen profile; App.m_pp is filled only after a
-                // successful login.
+                // pp keeps a copy of the chosen profile; MainApp.CurrentProfile is filled only after
+                // a successful login.
                 pp.CopyFrom(MainApp.Config.profile[i+pr_Shift-1]);
                 tbOpis.Text = pp.Description + "    " + pp.nazwaBanku;
 

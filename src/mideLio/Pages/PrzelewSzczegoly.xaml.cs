@@ -20,7 +20,7 @@ namespace mideLio.Pages
 			InitializeComponent();
 			this.DataContext = this;
 
-			// Data is loaded in the constructor, so App.m_przelew must be set before this control
+			// Data is loaded in the constructor, so MainApp.m_przelew must be set before this control
 			// is created.
 			zaladujDane();
 		}
@@ -44,7 +44,7 @@ namespace mideLio.Pages
 
 		#region logika
 
-		// wczytaj dane przelewu a żądanego z App.m_przelew
+		// wczytaj dane przelewu a żądanego z MainApp.m_przelew
 		private void zaladujDane()
 		{
 			MainApp.ResetIdleTimer();

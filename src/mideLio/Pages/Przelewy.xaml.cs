@@ -409,7 +409,7 @@ namespace mideLio.Pages {
             pobierzPrzelewyAS();
         }
         private void btn_szczegoly_Click(object sender, System.Windows.RoutedEventArgs e) {
-            // The details window reads the order from App.m_przelew, so it is set before the
+            // The details window reads the order from MainApp.m_przelew, so it is set before the
             // window opens.
             MainApp.m_przelew = ((sender as Button).DataContext as Przelew);
             OknoPrzelewu okno = new OknoPrzelewu();
