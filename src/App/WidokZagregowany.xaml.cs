@@ -230,7 +230,7 @@ new System.Collections.Generic.Dictionary<string, string>();
             string sprNrAutoryzacyjny = MainApp.CurrentProfile.pokNiezaakceptowane ? StringConstants.Get(12056) : StringConstants.Get(566);
             string separator = StringConstants.Get(19148);
             // Built as flag, separator, profile id, then a trailing separator.
-            string wiadomosc = sprNrAutoryzacyjny + separator + MainApp.CurrentProfile.Uid + StringConstants.Get(19148);
+            string wiadomosc = sprNrAutoryzacyjny + separator + MainApp.CurrentProfile.Uid + separator;
 
             if (!MainApp.SendProfileRequest(1, wiadomosc, new MainApp.ProfileCompletedHandler(czyJestZlecenieAS_Odp)))
             {
